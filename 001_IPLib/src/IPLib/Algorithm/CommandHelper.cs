@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+
+namespace IPLib
+{
+    public class CommandHelper
+    {
+        /// <summary>
+        /// 运行CMD命令
+        /// </summary>
+        /// <param name="filename"></param>
+        /// <param name="args"></param>
+        public static String Command(String filename, String args)
+        {
+            Process process = new Process();
+            process.StartInfo.FileName = filename;
+            process.StartInfo.Arguments = args;
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.RedirectStandardError = true;
+            process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            process.StartInfo.CreateNoWindow = true;
+            process.Start();
+
+            var msg = process.StandardOutput.ReadToEnd();
+            if (!String.IsNullOrWhiteSpace(msg))
+            {
+                msg = msg.Trim('\r', '\n');
+            }
+
+            var msg2 = process.StandardError.ReadToEnd();
+            if (!String.IsNullOrWhiteSpace(msg2))
+            {
+                msg2 = msg2.Trim('\r', '\n');
+            }
+
+            process.WaitForExit();
+            return msg;
+        }
+    }
+}

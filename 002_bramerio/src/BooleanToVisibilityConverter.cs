@@ -1,0 +1,28 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Runtime.CompilerServices;
+
+namespace bramerio {
+    public class BooleanToVisibilityConverter : BaseValueConverter<BooleanToVisibilityConverter> {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
+            if (parameter == null) {
+                return (bool)value ? Visibility.Hidden : Visibility.Visible;
+            }
+            // ======================================== revert it, if ===========================================
+            if (parameter.ToString().ToLower() == "revert") {
+                return (bool)value ? Visibility.Collapsed : Visibility.Visible;
+            }
+            return (bool)value ? Visibility.Visible : parameter.ToString().ToLower() == "hidden" ? Visibility.Collapsed : Visibility.Hidden;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
+            throw new NotImplementedException();
+        }
+
+    }
+
+}

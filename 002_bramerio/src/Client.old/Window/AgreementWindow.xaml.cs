@@ -1,0 +1,20 @@
+using GalaSoft.MvvmLight.Messaging;
+using bramerio.Common;
+using bramerio.Helper;
+using bramerio.ViewModel;
+using System.Windows;
+using WinForms = System.Windows.Forms;
+
+namespace bramerio
+{
+    /// <summary>
+    /// AgreementWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class AgreementWindow : Window
+    {
+        public AgreementWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

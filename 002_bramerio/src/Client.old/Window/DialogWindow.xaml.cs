@@ -1,0 +1,20 @@
+using GalaSoft.MvvmLight.Messaging;
+using bramerio.Common;
+using bramerio.Helper;
+using bramerio.ViewModel;
+using System.Windows;
+
+namespace bramerio
+{
+    /// <summary>
+    /// DialogWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class DialogWindow : Window
+    {
+        public DialogWindow(DialogViewModel viewModel)
+        {
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+    }
+}

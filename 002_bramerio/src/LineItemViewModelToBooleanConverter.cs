@@ -1,0 +1,36 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Runtime.CompilerServices;
+
+namespace bramerio {
+    public class LineItemViewModelToBooleanConverter : BaseMultiValueConverter<LineItemViewModelToBooleanConverter> {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
+
+            if (values == null || values.Length != 2) {
+                return false;
+            }
+
+            var left = values[0] as LineItemViewModel;
+            if (left == null) {
+                return false;
+            }
+
+            var right = values[1] as LineItemViewModel;
+            if (right == null) {
+                return false;
+            }
+
+            return left.Key == right.Key;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) {
+            return null;
+        }
+
+    }
+
+}

@@ -1,0 +1,11 @@
+using bramerio.Constant;
+
+namespace bramerio.SDK
+{
+    public interface IController
+    {
+        int GetCookie();
+        void Connect();
+        void Disconnect();
+    }
+}

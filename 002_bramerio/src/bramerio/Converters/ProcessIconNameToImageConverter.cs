@@ -1,0 +1,35 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Windows;
+using System.Windows.Media.Imaging;
+
+namespace bramerio
+{
+    public class ProcessIconNameToImageConverter : BaseValueConverter<ProcessIconNameToImageConverter>
+    {
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            try
+            {
+                if (value == null) return null;
+                var xx = $@"{Environment.CurrentDirectory}\libs\dropDir\{value}";
+                if (!File.Exists(xx))
+                {
+                    xx = @"Img\跟随插件-隐藏v1 -6.png";
+                }
+
+                return new BitmapImage(new Uri(xx, UriKind.RelativeOrAbsolute));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

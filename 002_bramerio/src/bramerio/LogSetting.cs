@@ -1,0 +1,20 @@
+using System.Runtime.CompilerServices;
+
+namespace bramerio
+{
+    /// <summary>
+    /// 日志设置类
+    /// </summary>
+    public static class LogSetting
+    {
+        /// <summary>
+        /// 日志档名
+        /// </summary>
+        public static string Filename { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; } = "log.txt";
+
+        /// <summary>
+        /// 最大缓存条数
+        /// </summary>
+        public static int MaxCacheCount { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; } = 10000;
+    }
+}

@@ -1,0 +1,10 @@
+namespace bramerio
+{
+    public class PhoneRegisterViewModel : RegisterViewModel
+    {
+        public PhoneRegisterViewModel()
+            : base(RegisterType.Phone)
+        {
+        }
+    }
+}
