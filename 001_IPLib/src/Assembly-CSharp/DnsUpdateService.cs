@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IPLib.Algorithm;
+using static IPLib.Algorithm;
 using System.Net.Sockets;
 
 namespace IPLib

@@ -1,5 +1,4 @@
 using System;
-using IPLib.GlobalParameter;
 
 namespace IPLib
 {

@@ -1,5 +1,5 @@
 using System;
-using IPLib.Algorithm;
+using static IPLib.Algorithm;
 
 namespace IPLib
 {

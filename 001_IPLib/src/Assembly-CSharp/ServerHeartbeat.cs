@@ -1,4 +1,4 @@
-using IPLib.Algorithm;
+using static IPLib.Algorithm;
 using System;
 using System.Net.Sockets;
 using System.Timers;

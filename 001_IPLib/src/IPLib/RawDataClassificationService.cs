@@ -1,6 +1,4 @@
-using EventLoopLib;
 
-using IPLib.VerificationService;
 
 using System;
 

@@ -118,7 +118,7 @@ namespace IPLib
             //判断是否为 应用程序 或 应用程序为 *
             if (!IsWholeApplication && !Applications.Contains(applicationName))
                 return false;
-            if (IsUdpProtocol && protocol != (byte)ProtocolType.UDP)
+            if (IsUdpProtocol && protocol != (byte)System.Net.Sockets.ProtocolType.Udp)
                 return false;
             return IPAddress.Query(addr, Type);
         }

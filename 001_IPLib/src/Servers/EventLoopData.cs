@@ -24,7 +24,7 @@ namespace IPLib
 
             IPPacketLength = (uint)(Buff.Length - 40);
             IPStartingOffset = 40;
-            PacketType = Algorithm.Bytes.Read.U32(Buff, 4);
+            PacketType = Algorithm.Bytes.Read.U32(Buff, 4, false);
             TunnelType = LineTunnelType.MOVIE;
         }
 
@@ -52,10 +52,10 @@ namespace IPLib
         private static IPQuintetToken ParseIPQuintetTokenWithRawData(byte[] buff)
         {
             IPQuintetToken iPQuintet = new IPQuintetToken();
-            iPQuintet.SrcIP = Algorithm.Bytes.Read.U32(buff, 20);
-            iPQuintet.DstIP = Algorithm.Bytes.Read.U32(buff, 26);
-            iPQuintet.SrcPort = Algorithm.Bytes.Read.U16(buff, 24);
-            iPQuintet.DstPort = Algorithm.Bytes.Read.U16(buff, 30);
+            iPQuintet.SrcIP = Algorithm.Bytes.Read.U32(buff, 20, true);
+            iPQuintet.DstIP = Algorithm.Bytes.Read.U32(buff, 26, true);
+            iPQuintet.SrcPort = Algorithm.Bytes.Read.U16(buff, 24, true);
+            iPQuintet.DstPort = Algorithm.Bytes.Read.U16(buff, 30, true);
             iPQuintet.Protocol = Algorithm.Bytes.Read.U08(buff, 32);
 
             if (iPQuintet.Protocol == 1)

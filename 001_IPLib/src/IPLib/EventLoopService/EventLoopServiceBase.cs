@@ -1,4 +1,3 @@
-using EventLoopLib;
 
 using System;
 

@@ -1,4 +1,3 @@
-using EventLoopLib;
 
 using System;
 
@@ -111,6 +110,7 @@ namespace IPLib
 
             try
             {
+                SocketTimer?.Dispose();
                 SocketAsync?.Close();
             }
             catch { }

@@ -77,7 +77,7 @@ namespace IPLib
             Algorithm.Bytes.Write.U32(e.Buff, 52, intermediateIPEndPost.DstIP, true);
             Algorithm.Bytes.Write.U32(e.Buff, 56, intermediateIPEndPost.SrcIP, true);
             Algorithm.Bytes.Write.U16(e.Buff, 60, intermediateIPEndPost.DstPort);
-            Algorithm.Bytes.Write.U32(e.Buff, 4, 1024);
+            Algorithm.Bytes.Write.U32(e.Buff, 4, 1024, false);
             e.IPQuintet = new IPQuintetToken(intermediateIPEndPost.DstIP, intermediateIPEndPost.DstPort, intermediateIPEndPost.SrcIP, intermediateIPEndPost.SrcPort, e.IPQuintet.Protocol);
             Algorithm.Bytes.Write.U32(e.Buff, 20, e.IPQuintet.SrcIP, true);
             Algorithm.Bytes.Write.U32(e.Buff, 26, e.IPQuintet.DstIP, true);

@@ -30,7 +30,7 @@ namespace IPLib
 
         public override bool DoWork(EventLoopData e)
         {
-            uint currentLength = Algorithm.Bytes.Read.U32(e.Buff, 0);
+            uint currentLength = Algorithm.Bytes.Read.U32(e.Buff, 0, false);
             string applicationName = Encoding.ASCII.GetString(e.Buff, 40, (int)currentLength)?.ToLower();
             uint localIP = GlobalParameters.DnsManager.GetLocalIPMapping(e.IPQuintet.DstIP);
             IPQuintetToken iPQuintet = new IPQuintetToken(e.IPQuintet);

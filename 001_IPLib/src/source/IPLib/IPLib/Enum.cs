@@ -25,6 +25,24 @@ namespace IPLib
     public enum RulesGroupType
     {
         /// <summary>
+        /// 黑名单，不加速直连
+        /// </summary>
+        BLACK,
+        DIRECT = BLACK,
+        NOT_SPEED = BLACK,
+        /// <summary>
+        /// 游戏组，走游戏隧道
+        /// </summary>
+        GAME,
+        /// <summary>
+        /// 白名单，走视频隧道
+        /// </summary>
+        WHITE,
+        /// <summary>
+        /// 大流量组，走视频隧道
+        /// </summary>
+        BIG,
+        /// <summary>
         /// 特殊IP组
         /// </summary>
         PERCULIARIP_ONLY_SERVER,
@@ -93,6 +111,8 @@ namespace IPLib
         Echo,
         Normal,
         EchoB,
+        GOGOX_REQUEST_ECHO = Echo,
+        GOGOX_REQUEST_ECHO_TO_REMOTE = EchoB,
     }
 
     public enum DataTransmissionDirection
@@ -168,6 +188,47 @@ namespace IPLib
         DnsUpdate,
         ReorganizePackets,
         WriteToDriver,
-        End
+        End,
+        ForwardEventLoopForGameLine = GameForward,
+        ForwardEventLoopForMovieLine = MovieForward
+    }
+
+    /// <summary>
+    /// 规则树的类型
+    /// </summary>
+    public enum RulesType
+    {
+        WHITE, BLACK, DNS
+    }
+
+    /// <summary>
+    /// 嗅探的节奏
+    /// </summary>
+    public enum SNIFFER_TYPE
+    {
+        QUICK, SLOW
+    }
+
+    /// <summary>
+    /// 隧道套接字类型
+    /// </summary>
+    public enum SockType
+    {
+        UDP, TCP
+    }
+
+    /// <summary>
+    /// 隧道套接字的状态
+    /// </summary>
+    public enum SocketState
+    {
+        Creating,
+        Connected,
+        SendException,
+        RecvException,
+        OtherException,
+        ReceTimeout,
+        CreateException,
+        ConnectException
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using IPLib.Algorithm;
+using static IPLib.Algorithm;
 
 namespace IPLib
 {
