@@ -25,6 +25,11 @@ namespace IPLib
         }
         private int _LocalDnsPort;
 
+        /// <summary>
+        /// 创建时发送一次数据以绑定本地端口的地址
+        /// </summary>
+        public static string BindAddress { get; set; } = "114.114.114.114";
+
         private UdpClient DnsSocket { get; set; }
 
         private bool _IsStart;
@@ -164,7 +169,7 @@ namespace IPLib
             try
             {
                 DnsSocket = new UdpClient();
-                DnsSocket.Send(new byte[64], 64, "114.114.114.114", 9999);
+                DnsSocket.Send(new byte[64], 64, BindAddress, 9999);
                 LocalDnsPort = ((IPEndPoint)DnsSocket.Client.LocalEndPoint).Port;
                 KLog.XDNS($"本地DNS服务器监听端口：{((IPEndPoint)DnsSocket.Client.LocalEndPoint).Address.ToString()}:{LocalDnsPort}");
                 _IsStart = true;

@@ -229,7 +229,12 @@ namespace IPLib
             try
             {
                 IPEndPoint remoteEndPoint = new IPEndPoint(IPAddress.Parse(ServerAddress), ServerPort);
-                Socket.BeginConnect(remoteEndPoint, new AsyncCallback(ConnectCallback), null);
+                IAsyncResult result = Socket.BeginConnect(remoteEndPoint, new AsyncCallback(ConnectCallback), null);
+                // Mono 对同步完成的连接(UDP)不回调
+                if (result.CompletedSynchronously && State == SocketState.Creating)
+                {
+                    ConnectCallback(result);
+                }
             }
             catch (Exception exc)
             {
