@@ -137,7 +137,7 @@ namespace bramerio {
 			foreach (var doamain in Default.Domains) {
 				Task.Factory.StartNew(delegate(object obj) {
 					try {
-						if (!string.IsNullOrEmpty(HttpGet(string.Format("http://{0}/test.html", obj), timeoutMillisecond)) && string.IsNullOrEmpty(domain)) {
+						if (!string.IsNullOrEmpty(HttpGet(obj + "test.html", timeoutMillisecond)) && string.IsNullOrEmpty(domain)) {
 							lock (lockHelper) {
 								if (string.IsNullOrEmpty(domain)) {
 									domain = (string)obj;

@@ -226,7 +226,10 @@ namespace bramerio.Tests.Engine
         [Fact]
         public void TheLineAnswersTheHeartbeatsAndUnLoadLeavesNothingRunning()
         {
-            Thread.Sleep(3500);
+            for (int i = 0; i < 100 && (GlobalParameters.GameUDPEntranceDelayInfomation.Lost == 100 || GlobalParameters.MovieTCPEntranceDelayInfomation.Lost == 100); i++)
+            {
+                Thread.Sleep(100);
+            }
             Assert.True(GlobalParameters.GameUDPEntranceDelayInfomation.Lost < 100);
             Assert.True(GlobalParameters.MovieTCPEntranceDelayInfomation.Lost < 100);
 

@@ -1,9 +1,6 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using bramerio.Common;
-using bramerio.Helper;
-using bramerio.Model;
 using IPLib;
 using Microsoft.Win32;
 using Newtonsoft.Json;

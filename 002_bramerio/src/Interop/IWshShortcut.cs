@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace IWshRuntimeLibrary
 {
-    [DefaultMember("FullName"), TypeIdentifier, Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), ComImport]
+    [DefaultMember("FullName"), TypeIdentifier, Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWshShortcut
     {
         [DispId(0)]

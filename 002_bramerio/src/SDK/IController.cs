@@ -1,4 +1,3 @@
-using bramerio.Constant;
 
 namespace bramerio.SDK
 {

@@ -4,7 +4,6 @@ using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.Windows.Interop;
 using IPLib;
-using IPLib.Common;
 
 namespace bramerio
 {
@@ -122,7 +121,7 @@ namespace bramerio
                 return;
             }
 
-            if (!SystemHelper.CheckServiceIsStart("CLIENT_SERVICE_NAME_PLACEHOLDER"))
+            if (!SystemHelper.CheckServiceIsStart("SmartByte"))
             {
                 return;
             }

@@ -1,6 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using bramerio.Common;
-using bramerio.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 

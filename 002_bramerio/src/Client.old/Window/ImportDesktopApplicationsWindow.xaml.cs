@@ -1,5 +1,3 @@
-using bramerio.Common;
-using bramerio.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 

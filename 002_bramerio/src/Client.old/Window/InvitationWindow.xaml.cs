@@ -1,7 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using bramerio.Common;
-using bramerio.Helper;
-using bramerio.ViewModel;
 using System.Windows;
 using WinForms = System.Windows.Forms;
 

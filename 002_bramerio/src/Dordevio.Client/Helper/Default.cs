@@ -61,6 +61,11 @@ namespace bramerio
         public static string privacyAgreement = @"https://web.node1.example/privacy";
 
         /// <summary>
+        /// 邀请页面，接在 Domain 之后
+        /// </summary>
+        public static string InvitationPageUrl = @"invitation?_from=bramerio";
+
+        /// <summary>
         /// 注册表主项名
         /// </summary>
         public static string Major = @"Dordevio";

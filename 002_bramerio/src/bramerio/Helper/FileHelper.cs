@@ -105,7 +105,7 @@ namespace bramerio
             }
             return false;
         }
-        public static WebClient AsyncHttpDownload(string url, string filename, DownloadProgressChanged downloadProgressChanged, DownloadFileFinish downloadFileFinish, object userToken)
+        public static WebClient AsyncHttpDownload(string url, string filename, DownloadProgressChanged downloadProgressChanged, DownloadFileFinish downloadFileFinish, object userToken = null)
         {
             WebClient webclient = new WebClient();
             if (downloadProgressChanged != null)

@@ -8,14 +8,6 @@ namespace bramerio
         Apps
     }
 
-    public enum AccelerationState
-    {
-        Unstart,
-        Launching,
-        Started,
-        Stopping
-    }
-
     public enum AppItemType
     {
         Normal,
@@ -25,6 +17,7 @@ namespace bramerio
     public enum ApplicationPageType
     {
         None,
+        Unknown = None,
         Startup,
         AutoLogin,
         Login,
@@ -92,7 +85,11 @@ namespace bramerio
         GameAuto,
         MovieAuto,
         Free,
-        Vip
+        Vip,
+        MOVIE = MovieAuto,
+        Direct = Free,
+        Bypass = Vip,
+        Null
     }
 
     public enum RegisterType
@@ -107,7 +104,8 @@ namespace bramerio
     {
         Low,
         Hight,
-        Full
+        Full,
+        High = Hight
     }
 
     public enum SignalStatus

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using bramerio.Models;
 using System;
 using System.Windows.Input;
 
@@ -121,7 +120,7 @@ namespace bramerio
                         DDIC.Write(EKey.Password, "");
                         DialogManager.Show(UIMessage.ResetSuccess, UIMessage.Tips, null);
 
-                        Messenger.Default.Send(ApplicationPageType.Login, MessengerToken.ChangeToOtherWindowPageCommand);
+                        Messenger.Default.Send<object>(ApplicationPageType.Login, MessengerToken.ChangeToOtherWindowPageCommand);
                     }
                     catch (Exception ex)
                     {

@@ -2,7 +2,6 @@ using CommonServiceLocator;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using bramerio.Models;
 using System;
 using System.Threading;
 using System.Windows;
@@ -91,7 +90,7 @@ namespace bramerio
                             {
                                 if (DialogManager.UIShowDialog(model.Msg, UIMessage.LoginError, DialogType.RegisterCancel, null) == DialogResultType.Register)
                                 {
-                                    Messenger.Default.Send(ApplicationPageType.PhoneRegister, MessengerToken.ChangeToOtherWindowPageCommand);
+                                    Messenger.Default.Send<object>(ApplicationPageType.PhoneRegister, MessengerToken.ChangeToOtherWindowPageCommand);
                                 }
                             });
                             return;
@@ -103,7 +102,7 @@ namespace bramerio
                         }
                         DDIC.Write(EKey.Username, username);
                         DDIC.Write(EKey.Password, password);
-                        Messenger.Default.Send(model.Data, MessengerToken.LoginSuccessfully);
+                        Messenger.Default.Send<object>(model.Data, MessengerToken.LoginSuccessfully);
                     }
                     catch (Exception ex)
                     {
@@ -134,8 +133,8 @@ namespace bramerio
             }
             DDIC.Write(EKey.Ports, model.Ports);
 
-            Messenger.Default.Send(ApplicationPageType.Acceleration, MessengerToken.ChangeToOtherWindowPageCommand);
-            Messenger.Default.Send(model, MessengerToken.UpdateCurrentLineItemCommand);
+            Messenger.Default.Send<object>(ApplicationPageType.Acceleration, MessengerToken.ChangeToOtherWindowPageCommand);
+            Messenger.Default.Send<object>(model, MessengerToken.UpdateCurrentLineItemCommand);
             if (!ServiceLocator.Current.GetInstance<ApplicationViewModel>().IsRememberPassword)
             {
                 DDIC.Write(EKey.Password, "");

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using bramerio.Models;
 using System.Threading;
 using System.Windows.Input;
 
@@ -89,7 +88,7 @@ namespace bramerio
                             var model = WebService.QRTokenLogin(Token);
                             if (model.Code == 0)
                             {
-                                Messenger.Default.Send(model.Data, MessengerToken.LoginSuccessfully);
+                                Messenger.Default.Send<object>(model.Data, MessengerToken.LoginSuccessfully);
                                 break;
                             }
                             else if (model.Code == 3361)

@@ -39,7 +39,7 @@ namespace bramerio
       App.MutexHelper = new MutexHelper("Gogoax客户端");
       if (!App.MutexHelper.Lock())
       {
-        WindowUtil.Normal(Global.Default.Title);
+        WindowUtil.Normal(Default.Title);
         Environment.Exit(-1);
         return;
       }
@@ -47,14 +47,14 @@ namespace bramerio
       string[] array = DDIC.Read<string[]>(EKey.Domains);
       if (array != null && array.Length > 0)
       {
-        HashSet<string> hashSet = new HashSet<string>(Global.Default.Domains);
+        HashSet<string> hashSet = new HashSet<string>(Default.Domains);
         string[] array2 = array;
         for (int i = 0; i < array2.Length; i++)
         {
           string item = array2[i];
           hashSet.Add(item);
         }
-        Global.Default.Domains = hashSet.ToArray<string>();
+        Default.Domains = hashSet.ToArray<string>();
       }
       FileHelper.DeleteAllFiles(Environment.CurrentDirectory + "\\images\\cache");
       try

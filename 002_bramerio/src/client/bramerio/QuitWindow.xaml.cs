@@ -18,7 +18,7 @@ namespace bramerio
         GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>((object) null, MessengerToken.ExitApp);
       }
       else
-        WindowUtil.Hide(Global.Default.Title);
+        WindowUtil.Hide(Default.Title);
     }
 
     [System.Diagnostics.DebuggerNonUserCode]

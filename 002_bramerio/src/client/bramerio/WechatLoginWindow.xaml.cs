@@ -11,7 +11,7 @@ namespace bramerio
     public WechatLoginWindow()
     {
       this.InitializeComponent();
-      this.webView.Url = Global.Default.Domain + "v5230v" + HttpUtility.UrlEncode(RSAService.RSAEncrypt(Newtonsoft.Json.JsonConvert.SerializeObject((object) new
+      this.webView.Url = Default.Domain + "v5230v" + HttpUtility.UrlEncode(RSAService.RSAEncrypt(Newtonsoft.Json.JsonConvert.SerializeObject((object) new
       {
         Mac = SystemParamHelper.Mac,
         Version = SystemParamHelper.ClientVersion,

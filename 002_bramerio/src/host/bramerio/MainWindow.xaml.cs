@@ -38,7 +38,7 @@ namespace bramerio
       e.Cancel = true;
       if (!DDIC.Read<bool>(EKey.CloseWindowIsHint))
       {
-        WindowUtil.Normal(Global.Default.Title);
+        WindowUtil.Normal(Default.Title);
         QuitWindow quitWindow = new QuitWindow();
         quitWindow.Owner = this;
         quitWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
@@ -50,7 +50,7 @@ namespace bramerio
         GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(null, MessengerToken.ExitApp);
       }
       else
-        WindowUtil.Hide(Global.Default.Title);
+        WindowUtil.Hide(Default.Title);
     }
 
     [System.Diagnostics.DebuggerNonUserCode]

@@ -7,7 +7,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using CommonServiceLocator;
-using bramerio.LoginRegister;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

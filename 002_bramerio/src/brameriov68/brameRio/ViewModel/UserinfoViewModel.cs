@@ -2,7 +2,6 @@ using System;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using Window = System.Windows.Window;
-using MimeDor.Library;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 

@@ -34,7 +34,7 @@ namespace bramerio
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				Set(fSxStKlmqHyEdGRUYu.m4bpguG5abU260W8Ln.iAGT7PZUW(10628), ref _Type, value);
+				Set("Type", ref _Type, value);
 			}
 		}
 
@@ -74,7 +74,7 @@ namespace bramerio
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AccelerationPatternViewModel()
 		{
-			XI7o9RRkw1I6Plj98o.aiaawKLbNOQOxRpMCf.K9HkAQBzXYks9();
+			ProtectionRuntime.RuntimeStub.Initialize();
 			LoadedCommnad = new RelayCommand<object>(LoadedCommnadExcute);
 			ConfirmCommand = new RelayCommand(ConfirmCommandExcute);
 		}

@@ -1,0 +1,19 @@
+using System.Runtime.InteropServices;
+
+namespace IWshRuntimeLibrary
+{
+    /// <summary>
+    /// Windows Script Host 的 WshShell（COM），经 IDispatch 调用
+    /// </summary>
+    [ComImport, Guid("41904400-BE18-11D3-A28B-00104BD35090"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), CoClass(typeof(WshShellClass))]
+    public interface WshShell
+    {
+        [return: MarshalAs(UnmanagedType.IDispatch)]
+        object CreateShortcut([In, MarshalAs(UnmanagedType.BStr)] string PathLink);
+    }
+
+    [ComImport, Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")]
+    public class WshShellClass
+    {
+    }
+}
