@@ -98,6 +98,12 @@ namespace bramerio
             {
                 window = new CustomerWindow();
             }
+            else if (windowType == WindowType.Setting)
+            {
+                // 设置在主窗口的页面里
+                Messenger.Default.Send<object>(ApplicationPageType.Setting, MessengerToken.ChangeToOtherWindowPageCommand);
+                return;
+            }
 
             window.Owner = focusWindow;
             window.WindowStartupLocation = WindowStartupLocation.CenterOwner;

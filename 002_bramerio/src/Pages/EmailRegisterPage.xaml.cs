@@ -1,0 +1,10 @@
+namespace bramerio
+{
+    public partial class EmailRegisterPage : BasePage
+    {
+        public EmailRegisterPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace bramerio
+{
+    public partial class StartupPage : BasePage
+    {
+        public StartupPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

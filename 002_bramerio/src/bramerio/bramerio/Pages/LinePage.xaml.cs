@@ -1,0 +1,10 @@
+namespace bramerio
+{
+    public partial class LinePage : BasePage
+    {
+        public LinePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace bramerio
+{
+    public partial class PatternPage : BasePage
+    {
+        public PatternPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
