@@ -5,6 +5,7 @@ using Xunit;
 
 namespace bramerio.Tests.Client
 {
+    [Collection("client")]
     public class ClientRulesTests
     {
         [Fact]
@@ -49,6 +50,11 @@ namespace bramerio.Tests.Client
             Assert.Equal("13800138000", DDIC.Read<string>(EKey.Username));
             Assert.Equal(new[] { "http://127.0.0.1:8088/" }, DDIC.Read<string[]>(EKey.Domains));
             Assert.Equal(CloseWindowType.HideToTray, DDIC.Read<CloseWindowType>(EKey.CloseWindowOperation));
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey($@"Software\{Default.Major}\{Default.Minor}\{Default.Section}", true))
+            {
+                key.DeleteValue("Username");
+                key.DeleteValue("Domains");
+            }
         }
 
         [Fact]

@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Xunit;
+
+namespace bramerio.Tests.Client
+{
+    /// <summary>
+    /// The client's jobs against the web API stand-in. Where a view model's command touches WPF (its dialogs), which
+    /// Mono lacks, the test takes the command's own steps: WebService, then the message that the command sends.
+    /// </summary>
+    [Collection("client")]
+    public class ClientJobTests
+    {
+        readonly WebApiFixture api;
+        ApplicationViewModel Application => api.Get<ApplicationViewModel>();
+
+        public ClientJobTests(WebApiFixture api)
+        {
+            this.api = api;
+        }
+
+        static string Get(string url) => new WebClient().DownloadString(url);
+
+        [Fact]
+        public void StartUpFindsTheStandInInTheDomainListAndTakesItsList()
+        {
+            var startup = api.Startup;
+
+            Assert.Equal(0, startup.Code);
+            Assert.Equal(api.Server.Url, Default.Domain);
+            Assert.Equal(new[] { api.Server.Url }, startup.Data.DomainList);
+            Assert.False(startup.Data.Version.NeedUpdate);
+        }
+
+        [Fact]
+        public void AnOlderClientIsOfferedAnUpdatePackageThatPassesItsChecksum()
+        {
+            var settings = bramerio.Properties.Settings.Default;
+            settings["MajorVersion"] = "6.8.0.0";
+            string domain = Default.Domain;
+            try
+            {
+                var version = WebService.Initiate().Data.Version;
+                Assert.True(version.NeedUpdate);
+                // the program makes this request once; made again, it leaves Domain at the first listed domain
+                Default.Domain = domain;
+
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+                bool done = false;
+                FileHelper.AsyncHttpDownload(Default.Domain + version.DownloadUrl, file, null, (sender, e) => done = true);
+                WebApiFixture.WaitFor(() => done);
+                Assert.Equal(UrlHelper.GetSha1(version.DownloadUrl), Sha1Helper.FileSha1(file));
+            }
+            finally
+            {
+                settings["MajorVersion"] = "6.8.8.1";
+            }
+        }
+
+        [Fact]
+        public void PasswordLoginTakesTheRegisteredPasswordOnlyAndOpensAcceleration()
+        {
+            Assert.Equal(0, api.Register("13800000011", "secret1").Code);
+
+            Assert.Equal(3002, WebService.PasswordLogin("13800000011", "secret2").Code);
+            Assert.Equal(3001, WebService.PasswordLogin("13800000012", "secret1").Code);
+
+            var login = WebService.PasswordLogin("13800000011", "secret1");
+            Assert.Equal(0, login.Code);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(login.Data, MessengerToken.LoginSuccessfully);
+            Assert.True(Application.IsLogin);
+            Assert.Equal(ApplicationPageType.Acceleration, Application.WindowCurrentPage);
+            Assert.Equal("13800000011", DDIC.Read<UserInfoModel>(EKey.Userinfo).Nickname);
+            Assert.Equal(login.Data.Token, DDIC.Read<string>(EKey.AutoLoginToken));
+        }
+
+        [Fact]
+        public void TheSavedTokenLogsInAgainAndAStaleOneGoesToTheLoginPage()
+        {
+            var registered = api.Register("13800000021", "secret1");
+            DDIC.Write(EKey.IsAutoLogin, true);
+            DDIC.Write(EKey.IsAgreeAgreement, true);
+            var autoLogin = api.Get<AutoLoginViewModel>();
+
+            Application.IsLogin = false;
+            DDIC.Write(EKey.AutoLoginToken, registered.Data.Token);
+            autoLogin.LoadedCommand.Execute(null);
+            WebApiFixture.WaitFor(() => Application.IsLogin);
+            Assert.Equal(10000 < DDIC.Read<UserInfoModel>(EKey.Userinfo).Uid, true);
+
+            Application.IsLogin = false;
+            Application.WindowCurrentPage = ApplicationPageType.AutoLogin;
+            DDIC.Write(EKey.AutoLoginToken, "stale");
+            autoLogin.LoadedCommand.Execute(null);
+            WebApiFixture.WaitFor(() => Application.WindowCurrentPage == ApplicationPageType.Login);
+            Assert.False(Application.IsLogin);
+        }
+
+        [Fact]
+        public void AQRCodeLogsInOnceThePhoneConfirmsIt()
+        {
+            api.Register("13800000031", "secret1");
+            var qr = api.Get<QRCodeLoginViewModel>();
+            qr.UpdateTokenCommand.Execute(null);
+            WebApiFixture.WaitFor(() => !qr.IsExpire);
+
+            Assert.Equal(3362, WebService.QRTokenLogin(qr.Token).Code);
+            Assert.Contains("3002", Get($"{api.Server.Url}api/qr/confirm?token={qr.Token}&username=13800000031&password=wrong"));
+            Assert.Contains("\"code\":0", Get($"{api.Server.Url}api/qr/confirm?token={qr.Token}&username=13800000031&password=secret1"));
+            var login = WebService.QRTokenLogin(qr.Token);
+            Assert.Equal(0, login.Code);
+            Assert.Equal("13800000031", login.Data.UserInfo.Nickname);
+            Assert.Equal(3361, WebService.QRTokenLogin(qr.Token).Code);
+        }
+
+        [Fact]
+        public void RegistrationTakesOnlyTheCodeTheStandInMadeForEachRegisterType()
+        {
+            // Phone: code, check, register
+            Assert.Equal(0, WebService.GetPhoneVerificationCode("+86", "13800000041", (int)RegisterType.Phone).Code);
+            string code = api.CodeOf("13800000041");
+            Assert.Equal(3021, WebService.CheckPhoneVerificationCode("+86", "13800000041", code == "111111" ? "222222" : "111111", 1).Code);
+            var check = WebService.CheckPhoneVerificationCode("+86", "13800000041", code, 1);
+            Assert.Equal(0, check.Code);
+            Assert.Equal(0, WebService.PhoneRegister("+86", "13800000041", "secret1", check.Data.Id, "").Code);
+            Assert.Equal(3022, WebService.PhoneRegister("+86", "13800000042", "secret1", check.Data.Id, "").Code);
+            Assert.Equal(3011, WebService.GetPhoneVerificationCode("+86", "13800000041", 1).Code);
+
+            // Email: RegisterViewModel logs in with the saved account
+            Assert.Equal(0, WebService.PasswordLogin("13800000041", "secret1").Code);
+
+            // BindPhone: the WeChat sign-in asks for a phone, then logs in once bound
+            string page = Get(Default.Domain + "v5230v" + Uri.EscapeDataString(RSAService.RSAEncrypt("{\"Mac\":\"00-11-22-33-44-55\"}")));
+            var wechat = PostHelper.ParseWebReturnValue<ResponseModel<LoginModel>>(page.Split('\'')[3]);
+            Assert.Equal(3281, wechat.Code);
+            int wxId = Newtonsoft.Json.Linq.JObject.Parse(RSAService.RSADecrypt(page.Split('\'')[3]))["data"].Value<int>("id");
+            WebService.GetPhoneVerificationCode("+86", "13800000043", (int)RegisterType.BindPhone);
+            var bindCheck = WebService.CheckPhoneVerificationCode("+86", "13800000043", api.CodeOf("13800000043"), 3);
+            Assert.Equal(0, WebService.BindPhone("+86", "13800000043", wxId, bindCheck.Data.Id).Code);
+            page = Get(Default.Domain + "v5230v" + Uri.EscapeDataString(RSAService.RSAEncrypt("{\"Mac\":\"00-11-22-33-44-55\"}")));
+            Assert.Equal("13800000043", PostHelper.ParseWebReturnValue<ResponseModel<LoginModel>>(page.Split('\'')[3]).Data.UserInfo.Nickname);
+        }
+
+        [Fact]
+        public void AForgottenPasswordIsResetWithTheCode()
+        {
+            api.Register("13800000051", "secret1");
+            Assert.Equal(3012, WebService.GetPhoneVerificationCode("+86", "13800000052", (int)RegisterType.ForgetPassword).Code);
+            WebService.GetPhoneVerificationCode("+86", "13800000051", (int)RegisterType.ForgetPassword);
+            var check = WebService.CheckPhoneVerificationCode("+86", "13800000051", api.CodeOf("13800000051"), 4);
+            Assert.Equal(0, WebService.WebForgetPassword("+86", "13800000051", "secret9", check.Data.Id).Code);
+
+            Assert.Equal(3002, WebService.PasswordLogin("13800000051", "secret1").Code);
+            Assert.Equal(0, WebService.PasswordLogin("13800000051", "secret9").Code);
+        }
+
+        [Fact]
+        public void TheHeartbeatAndTheNoticesAnswerTheLoggedInUser()
+        {
+            var user = api.Register("13800000061", "secret1").Data;
+            var heartbeat = WebService.Heartbeat(user.UserInfo.Uid, 1, user.Keys, 0, 0, null, null, null, null);
+            Assert.Equal(0, heartbeat.Code);
+            Assert.Equal(user.UserInfo.Uid, heartbeat.Data.UserInfo.Uid);
+            Assert.False(string.IsNullOrEmpty(heartbeat.Data.HeartbeatAck));
+            Assert.Equal(3122, WebService.Heartbeat(1, 1, user.Keys, 0, 0, null, null, null, null).Code);
+
+            var news = WebService.WebNews();
+            Assert.Equal(0, news.Code);
+            Assert.NotEmpty(news.Data.NoticeList);
+            Assert.NotEmpty(news.Data.QuestionList);
+        }
+
+        [Fact]
+        public void AccelerationIsRefusedUnpaidAndStopsBackToUnstart()
+        {
+            var user = api.Register("13800000071", "secret1").Data;
+            int uid = user.UserInfo.Uid;
+            var start = WebService.StartSpeed(uid, -1, new { udps = new object[0], tcps = new object[0] }, 2, true, user.Keys, new object[0]);
+            Assert.Equal(3144, start.Code);
+            Assert.Equal(3201, WebService.GetFreeTime(uid).Code);
+            Assert.False(IPLib.IPKernel.IsLoaded);
+
+            api.Server.SetPaid(uid, true);
+            start = WebService.StartSpeed(uid, -1, new { udps = new object[0], tcps = new object[0] }, 2, true, user.Keys, new object[0]);
+            Assert.Equal(0, start.Code);
+            var token = new IPLib.LineTunnleToken(IPLib.LineTunnelType.GAME, (uint)uid, (ushort)start.Data.GameTunnel.Limit, start.Data.GameTunnel.UdpPort, start.Data.GameTunnel.TcpPort,
+                start.Data.GameTunnel.Entrance, start.Data.GameTunnel.Transfer, start.Data.GameTunnel.Export, start.Data.GameTunnel.Pid, start.Data.GameTunnel.Dev, start.Data.LostConfig.Game);
+            Assert.Equal("127.0.0.1", token.Entrance.Dot);
+            Assert.NotEmpty(start.Data.Rules.Games);
+
+            DDIC.Write(EKey.Userinfo, user.UserInfo);
+            var acceleration = api.Get<AccelerationViewModel>();
+            acceleration.State = AccelerationState.Started;
+            acceleration.AccelerationControlCommand.Execute(null);
+            WebApiFixture.WaitFor(() => acceleration.State == AccelerationState.Unstart);
+            Assert.False(IPLib.IPKernel.IsLoaded);
+            WebApiFixture.WaitFor(() => api.Log.ToString().Contains("api/speed/stop -> 0"));
+        }
+    }
+}
