@@ -198,5 +198,14 @@ namespace bramerio.Tests.Client
             Assert.False(IPLib.IPKernel.IsLoaded);
             WebApiFixture.WaitFor(() => api.Log.ToString().Contains("api/speed/stop -> 0"));
         }
+
+        [Fact]
+        public void ThePlaceOfOwnershipWindowShowsWhatTheCheckPrints()
+        {
+            var placeOfOwnership = new PlaceOfOwnershipViewModel();
+            placeOfOwnership.LoadedCommand.Execute(null);
+            WebApiFixture.WaitFor(() => !placeOfOwnership.IsBusy);
+            Assert.Contains(Environment.MachineName, placeOfOwnership.Text);
+        }
     }
 }
