@@ -200,6 +200,26 @@ namespace bramerio.Tests.Client
         }
 
         [Fact]
+        public void LogoutStopsTheHeartbeatAndTheNextStartAsksForTheLoginAgain()
+        {
+            var login = api.Register("13800000081", "secret1");
+            var messenger = GalaSoft.MvvmLight.Messaging.Messenger.Default;
+            messenger.Send<object>(login.Data, MessengerToken.LoginSuccessfully);
+            var main = api.Get<MainViewModel>();
+            Assert.True(main.HeartbeatService.HeartbeatTimer.Enabled);
+
+            // what MainViewModel's logout sends, then the login page that it opens
+            messenger.Send<object>(null, MessengerToken.LogoutSuccessfully);
+            messenger.Send<object>(ApplicationPageType.Login, MessengerToken.ChangeToOtherWindowPageCommand);
+            api.Get<LoginViewModel>().LoadedCommand.Execute(null);
+
+            Assert.False(Application.IsLogin);
+            Assert.Equal(ApplicationPageType.Login, Application.WindowCurrentPage);
+            Assert.False(main.HeartbeatService.HeartbeatTimer.Enabled);
+            Assert.Equal("", DDIC.Read<string>(EKey.AutoLoginToken));
+        }
+
+        [Fact]
         public void ThePlaceOfOwnershipWindowShowsWhatTheCheckPrints()
         {
             var placeOfOwnership = new PlaceOfOwnershipViewModel();
