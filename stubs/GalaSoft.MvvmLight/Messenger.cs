@@ -31,22 +31,12 @@ namespace GalaSoft.MvvmLight.Messaging
             }
         }
 
-        public void Register<TMessage>(object recipient, Action<TMessage> action)
-        {
-            Register(recipient, null, action);
-        }
-
         public void Register<TMessage>(object recipient, object token, Action<TMessage> action)
         {
             lock (_registrations)
             {
                 _registrations.Add(new Registration { Recipient = recipient, MessageType = typeof(TMessage), Token = token, Action = action });
             }
-        }
-
-        public void Send<TMessage>(TMessage message)
-        {
-            Send(message, null);
         }
 
         public void Send<TMessage>(TMessage message, object token)

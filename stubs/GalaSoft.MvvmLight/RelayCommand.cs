@@ -1,4 +1,5 @@
-// Stand-in for MvvmLight's RelayCommand and RelayCommand<T>: an ICommand around a delegate.
+// Stand-in for MvvmLight's RelayCommand and RelayCommand<T>: an ICommand around a delegate. The client gives
+// them no CanExecute, so they can always execute.
 using System;
 using System.Windows.Input;
 
@@ -7,69 +8,44 @@ namespace GalaSoft.MvvmLight.Command
     public class RelayCommand : ICommand
     {
         private readonly Action _execute;
-        private readonly Func<bool> _canExecute;
 
-        public RelayCommand(Action execute, Func<bool> canExecute = null)
+        public RelayCommand(Action execute)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
-
-        public void RaiseCanExecuteChanged()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        }
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute();
+            return true;
         }
 
         public void Execute(object parameter)
         {
-            if (CanExecute(parameter))
-            {
-                _execute();
-            }
+            _execute();
         }
     }
 
     public class RelayCommand<T> : ICommand
     {
         private readonly Action<T> _execute;
-        private readonly Func<T, bool> _canExecute;
 
-        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null)
+        public RelayCommand(Action<T> execute)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
-
-        public void RaiseCanExecuteChanged()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        }
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute(Cast(parameter));
+            return true;
         }
 
         public void Execute(object parameter)
         {
-            if (CanExecute(parameter))
-            {
-                _execute(Cast(parameter));
-            }
-        }
-
-        private static T Cast(object parameter)
-        {
-            return parameter == null ? default(T) : (T)parameter;
+            _execute(parameter == null ? default(T) : (T)parameter);
         }
     }
 }

@@ -1,21 +1,17 @@
 // Stand-in for Hardcodet's TaskbarIcon: a WPF element, declared as a resource, that puts an icon in the
 // notification area through WinForms' NotifyIcon, opens its WPF ContextMenu on a right click and runs its
-// DoubleClickCommand on a double click.
+// DoubleClickCommand on a double click. Its icon is the system's application icon (the product's art is missing).
 using System;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using System.Windows.Media;
 using Forms = System.Windows.Forms;
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
     public class TaskbarIcon : FrameworkElement, IDisposable
     {
-        public static readonly DependencyProperty IconSourceProperty = DependencyProperty.Register(
-            "IconSource", typeof(ImageSource), typeof(TaskbarIcon), new PropertyMetadata(null, OnIconSourceChanged));
-
         public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register(
             "ToolTipText", typeof(string), typeof(TaskbarIcon), new PropertyMetadata(null, OnToolTipTextChanged));
 
@@ -31,12 +27,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
             _notifyIcon.MouseDoubleClick += OnMouseDoubleClick;
         }
 
-        public ImageSource IconSource
-        {
-            get { return (ImageSource)GetValue(IconSourceProperty); }
-            set { SetValue(IconSourceProperty, value); }
-        }
-
         public string ToolTipText
         {
             get { return (string)GetValue(ToolTipTextProperty); }
@@ -47,14 +37,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
         {
             get { return (ICommand)GetValue(DoubleClickCommandProperty); }
             set { SetValue(DoubleClickCommandProperty, value); }
-        }
-
-        private static void OnIconSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var icon = (TaskbarIcon)d;
-            var source = e.NewValue == null ? null : new Uri(e.NewValue.ToString(), UriKind.RelativeOrAbsolute);
-            var stream = source == null ? null : Application.GetResourceStream(source)?.Stream;
-            icon._notifyIcon.Icon = stream == null ? SystemIcons.Application : new Icon(stream);
         }
 
         private static void OnToolTipTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
