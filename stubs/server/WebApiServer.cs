@@ -5,8 +5,8 @@
 // registered with a verification code logs in with its password; each code is made per request and printed to
 // the log, and only that code passes; a login hands out a token that logs in again. Lines, rules, entrances,
 // ports, tunnels, notices and the update package come from data.json beside it. Paying is billing and is not
-// rebuilt: starting the acceleration answers unpaid (3144) and no free time is granted, unless the program that
-// hosts the server grants it (SetPaid, GrantFreeTime). The WeChat sign-in page is a plain stand-in too: one
+// rebuilt: starting the acceleration answers unpaid (3144) and no free time is granted; only the program that
+// hosts the server may mark an account paid (SetPaid), as a test does. The WeChat sign-in page is a plain stand-in too: one
 // button that hands the client the answer a WeChat sign-in would give for this machine.
 using System;
 using System.Collections.Generic;
@@ -35,7 +35,6 @@ namespace WebApi
             public string Token;
             public int WxId;
             public bool Paid;
-            public int FreeTime;
             public DateTime Created = DateTime.Now;
         }
 
@@ -97,12 +96,6 @@ namespace WebApi
         public void SetPaid(int uid, bool paid)
         {
             lock (lockHelper) { accounts.Single(a => a.Uid == uid).Paid = paid; }
-        }
-
-        /// <summary>Free time that the account may take.</summary>
-        public void GrantFreeTime(int uid, int seconds)
-        {
-            lock (lockHelper) { accounts.Single(a => a.Uid == uid).FreeTime = seconds; }
         }
 
         private void Serve(HttpListenerContext context)
@@ -262,16 +255,11 @@ namespace WebApi
                         return Ok(null);
                     }
                 case "api/user/free_time":
-                    {
-                        var account = ByUid(request);
-                        if (account == null || account.FreeTime <= 0)
-                            return Fail(3201, "暂无可领取的免费时长");
-                        return Ok(new JObject { ["user_info"] = UserInfo(account) });
-                    }
+                    return Fail(3201, "暂无可领取的免费时长");
                 case "api/speed/start":
                     {
                         var account = ByUid(request);
-                        if (account == null || (!account.Paid && account.FreeTime <= 0))
+                        if (account == null || !account.Paid)
                             return Fail(3144, "会员已到期，请充值后继续使用");
                         var speed = (JObject)data["speed"].DeepClone();
                         speed["group_info"] = data["group_info"];
@@ -381,8 +369,8 @@ namespace WebApi
                 ["product_name"] = (string)data["product_name"],
                 ["expire_date"] = (account.Paid ? DateTime.Now.AddDays(30) : account.Created).ToString("yyyy-MM-dd HH:mm:ss"),
                 ["is_expire"] = !account.Paid,
-                ["free_trial"] = account.FreeTime > 0,
-                ["free_time"] = account.FreeTime
+                ["free_trial"] = false,
+                ["free_time"] = 0
             };
         }
 
