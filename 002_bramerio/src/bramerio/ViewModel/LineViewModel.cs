@@ -382,6 +382,7 @@ namespace bramerio
                 UserInfoModel user = DDIC.Read<UserInfoModel>(EKey.Userinfo);
 
                 string[] entrances = DDIC.Read<string[]>(EKey.Entrances);
+                Sniffer = new Sniffer(SNIFFER_TYPE.SLOW);
                 PortsModel ports = DDIC.Read<PortsModel>(EKey.Ports);
                 foreach (var entrance in entrances)
                 {
@@ -410,9 +411,10 @@ namespace bramerio
         {
             updateDelayTimer.Enabled = false;
             updateDelayTimer.Stop();
+            Sniffer sniffer = Sniffer;
             Task.Factory.StartNew(() =>
             {
-                Sniffer.Stop();
+                sniffer.Stop();
             });
         }
 
