@@ -220,6 +220,27 @@ namespace bramerio.Tests.Client
         }
 
         [Fact]
+        public void ImportedAppsShowOnThePatternPageAndItsDeleteRemovesThem()
+        {
+            var apps = api.Get<PatternViewModel>().App;
+            var import = api.Get<ImportApplicationsViewModel>();
+            DDIC.Write(EKey.Processes, new AppItemModel[0]);
+            apps.LoadedCommand.Execute(null);
+            Assert.True(apps.IsEmpty);
+
+            var game = new AppItemModel { Name = "game.exe", Path = @"C:\Games\game.exe" };
+            import.Items.Add(new ImportApplicationsItemViewModel { Name = game.Name, Data = game, IsChecked = true, Type = AppItemType.Normal });
+            import.ImportCommand.Execute(null);
+            Assert.Equal(new[] { "game.exe" }, System.Linq.Enumerable.Select(apps.Items, i => i.Name));
+            Assert.False(apps.IsEmpty);
+
+            // the pattern page's delete button passes the app's name
+            apps.DeleteCommand.Execute("game.exe");
+            Assert.True(apps.IsEmpty);
+            Assert.Empty(DDIC.Read<AppItemModel[]>(EKey.Processes));
+        }
+
+        [Fact]
         public void ThePlaceOfOwnershipWindowShowsWhatTheCheckPrints()
         {
             var placeOfOwnership = new PlaceOfOwnershipViewModel();

@@ -1,6 +1,7 @@
 namespace bramerio {
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.Messaging;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -136,6 +137,7 @@ namespace bramerio {
                 }
             }
             DDIC.Write(EKey.Processes, apps.ToArray());
+            Messenger.Default.Send<object>(null, MessengerToken.UpdateProxyProgramCommand);
         }
 
         #endregion

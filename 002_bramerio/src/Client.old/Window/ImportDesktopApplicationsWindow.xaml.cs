@@ -17,5 +17,9 @@ namespace bramerio
             this.Left = this.Left += 230;
             this.Top = this.Top += 10;
         }
+        private void Import_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
     }
 }

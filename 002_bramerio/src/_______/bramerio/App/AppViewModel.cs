@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using System.IO;
 
 namespace bramerio
@@ -62,6 +63,7 @@ namespace bramerio
             DeleteCommand = new RelayCommand<object>(DeleteCommandExcute);
             LoadedCommand = new RelayCommand(LoadedCommandExcute);
             AddItemCommand = new RelayCommand(AddItemCommandExcute);
+            Messenger.Default.Register<object>(this, MessengerToken.UpdateProxyProgramCommand, v => LoadedCommandExcute());
         }
 
         private ICommand _LoadedCommand;
