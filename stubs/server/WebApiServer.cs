@@ -7,7 +7,9 @@
 // ports, tunnels, notices and the update package come from data.json beside it. Paying is billing and is not
 // rebuilt: starting the acceleration answers unpaid (3144) and no free time is granted; only the program that
 // hosts the server may mark an account paid (SetPaid), as a test does. The WeChat sign-in page is a plain stand-in too: one
-// button that hands the client the answer a WeChat sign-in would give for this machine.
+// button that hands the client the answer a WeChat sign-in would give for this machine. The invitation page shows the
+// invitation text of the user that the client names. A web message box in data.json goes with the start-up answer, and
+// its debug switch with the heartbeat and the acceleration's start. A QR token lasts two minutes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,7 +46,7 @@ namespace WebApi
         private readonly List<Account> accounts = new List<Account>();
         private readonly Dictionary<string, string> codes = new Dictionary<string, string>();
         private readonly Dictionary<int, string> smsIds = new Dictionary<int, string>();
-        private readonly Dictionary<string, int> qrTokens = new Dictionary<string, int>();
+        private readonly Dictionary<string, (int Uid, DateTime Made)> qrTokens = new Dictionary<string, (int Uid, DateTime Made)>();
         private readonly Random random = new Random();
         private readonly byte[] updatePackage;
         private readonly string updatePath;
@@ -122,6 +124,11 @@ namespace WebApi
                     body = WechatPage(HttpUtility.UrlDecode(raw.Substring(raw.IndexOf("v5230v") + 6)));
                     type = "text/html; charset=utf-8";
                 }
+                else if (context.Request.HttpMethod == "GET" && path == "invitation")
+                {
+                    body = InvitationPage(context.Request.QueryString["_auto"]);
+                    type = "text/html; charset=utf-8";
+                }
                 else if (context.Request.HttpMethod == "GET" && path == "api/qr/confirm")
                 {
                     var query = context.Request.QueryString;
@@ -157,12 +164,17 @@ namespace WebApi
             switch (path)
             {
                 case "api/startup":
-                    bool needUpdate = (string)request["version"] != (string)data["version"]["latest"];
-                    return Ok(new JObject
                     {
-                        ["version"] = new JObject { ["need_update"] = needUpdate, ["download_url"] = needUpdate ? updatePath : "" },
-                        ["api_domain_list"] = new JArray(Url)
-                    });
+                        bool needUpdate = (string)request["version"] != (string)data["version"]["latest"];
+                        var answer = Ok(new JObject
+                        {
+                            ["version"] = new JObject { ["need_update"] = needUpdate, ["download_url"] = needUpdate ? updatePath : "" },
+                            ["api_domain_list"] = new JArray(Url)
+                        });
+                        if (data["web_message_box"] != null)
+                            answer["WebMessageBox"] = new JObject { ["notice"] = data["web_message_box"] };
+                        return answer;
+                    }
                 case "api/user/login":
                     {
                         var account = accounts.FirstOrDefault(a => a.Phone == (string)request["username"]);
@@ -180,11 +192,12 @@ namespace WebApi
                 case "api/user/qr_login":
                     {
                         string token = (string)request["token"];
+                        DropExpiredQRTokens();
                         if (token == null || !qrTokens.ContainsKey(token))
                             return Fail(3361, "二维码已过期");
-                        if (qrTokens[token] == 0)
+                        if (qrTokens[token].Uid == 0)
                             return Fail(3362, "等待扫码");
-                        var account = accounts.Single(a => a.Uid == qrTokens[token]);
+                        var account = accounts.Single(a => a.Uid == qrTokens[token].Uid);
                         qrTokens.Remove(token);
                         return Login(account);
                     }
@@ -192,7 +205,8 @@ namespace WebApi
                     if ((int)request["operation"] == 1)
                     {
                         string token = Guid.NewGuid().ToString("N");
-                        qrTokens[token] = 0;
+                        DropExpiredQRTokens();
+                        qrTokens[token] = (0, DateTime.Now);
                         return Ok(new JObject { ["qr_token"] = token });
                     }
                     return Ok(new JObject { ["timestamp"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
@@ -268,6 +282,7 @@ namespace WebApi
                         speed["key_group_info"] = Key(data["group_info"]);
                         speed["key_entrance_info"] = Key(data["entrance_info"]);
                         speed["key_proxy_rule"] = Key(data["proxy_rule"]);
+                        speed["switch_list"]["is_debug"] = data["is_debug"];
                         return Ok(speed);
                     }
                 case "api/speed/stop":
@@ -290,14 +305,16 @@ namespace WebApi
                             ["user_info"] = info,
                             ["key_user_info"] = Key(info),
                             ["heart_beat_ack"] = Guid.NewGuid().ToString("N"),
-                            ["is_debug"] = false
+                            ["is_debug"] = data["is_debug"]
                         });
                     }
                 case "api/news":
                     return Ok(data["news"]);
                 case "api/log/error":
-                case "api/log/debug":
                     Log.WriteLine($"{path}: {request.ToString(Formatting.None).Length} chars");
+                    return Ok(null);
+                case "api/log/debug":
+                    Log.WriteLine($"{path}: uid {request["uid"]}, {request["dns"]?.Count() ?? 0} DNS, {request["request_ip"]?.Count() ?? 0} request, {request["response_ip"]?.Count() ?? 0} response entries");
                     return Ok(null);
                 default:
                     return Fail(404, "未知接口");
@@ -310,11 +327,12 @@ namespace WebApi
             lock (lockHelper)
             {
                 var account = accounts.FirstOrDefault(a => a.Phone == username && a.Password != null && a.Password == password);
+                DropExpiredQRTokens();
                 if (token == null || !qrTokens.ContainsKey(token))
                     return Fail(3361, "二维码已过期");
                 if (account == null)
                     return Fail(3002, "账号或密码错误");
-                qrTokens[token] = account.Uid;
+                qrTokens[token] = (account.Uid, qrTokens[token].Made);
                 return Ok(null);
             }
         }
@@ -333,6 +351,34 @@ namespace WebApi
             string encrypted = RSAService.RSAEncrypt(answer.ToString(Formatting.None));
             return "<html><head><meta charset=\"utf-8\"></head><body><p>微信登录（本机的替身）</p>"
                 + "<button onclick=\"window.external.InvokeFromJavascript('WechatLogin', '" + encrypted + "')\">授权登录</button></body></html>";
+        }
+
+        /// <summary>A QR token lasts two minutes from when it was made; a used one is dropped when it logs in.</summary>
+        private void DropExpiredQRTokens()
+        {
+            foreach (var token in qrTokens.Where(q => DateTime.Now - q.Value.Made > TimeSpan.FromMinutes(2)).Select(q => q.Key).ToList())
+                qrTokens.Remove(token);
+        }
+
+        /// <summary>
+        /// The invitation page of the user that _auto names (the client's RSA-encrypted uid): the text that user shares,
+        /// 888 and the user's invitation code, which App.OnStartup reads back from the clipboard.
+        /// </summary>
+        private string InvitationPage(string auto)
+        {
+            Account account = null;
+            try
+            {
+                int uid = (int)JObject.Parse(RSAService.RSADecrypt(auto))["uid"];
+                lock (lockHelper) { account = accounts.FirstOrDefault(a => a.Uid == uid); }
+            }
+            catch
+            {
+            }
+            string text = account == null ? "<p>找不到邀请人，请登录后再打开邀请页面</p>"
+                : $"<p>{account.Phone} 的邀请码，复制后发给好友：</p><input readonly value=\"888{account.Uid:D8}\" />"
+                  + $"<button onclick=\"window.clipboardData.setData('Text', '888{account.Uid:D8}')\">复制</button>";
+            return "<html><head><meta charset=\"utf-8\"></head><body><p>邀请好友</p>" + text + "</body></html>";
         }
 
         private JObject Login(Account account)

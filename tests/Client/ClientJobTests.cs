@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Xunit;
@@ -32,6 +33,28 @@ namespace bramerio.Tests.Client
             Assert.Equal(api.Server.Url, Default.Domain);
             Assert.Equal(new[] { api.Server.Url }, startup.Data.DomainList);
             Assert.False(startup.Data.Version.NeedUpdate);
+        }
+
+        [Fact]
+        public void TheStartUpAnswerShowsTheWebMessageBoxWithItsButtons()
+        {
+            WebMessageBox shown = null;
+            var recipient = new object();
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<object>(recipient, MessengerToken.WebMessageBox, message => shown = (WebMessageBox)message);
+            string domain = Default.Domain;
+            try
+            {
+                Assert.Equal(0, WebService.Initiate().Code);
+            }
+            finally
+            {
+                Default.Domain = domain;
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister(recipient);
+            }
+            Assert.Equal(2, shown.Buttons.Count);
+            Assert.Equal(WebButtonType.JumpURL, shown.Buttons[0].ActionType);
+            Assert.Equal(WebButtonType.Cancel, shown.Buttons[1].ActionType);
+            Assert.StartsWith("https://", shown.Buttons[0].Url);
         }
 
         [Fact]
@@ -231,13 +254,27 @@ namespace bramerio.Tests.Client
             var game = new AppItemModel { Name = "game.exe", Path = @"C:\Games\game.exe" };
             import.Items.Add(new ImportApplicationsItemViewModel { Name = game.Name, Data = game, IsChecked = true, Type = AppItemType.Normal });
             import.ImportCommand.Execute(null);
-            Assert.Equal(new[] { "game.exe" }, System.Linq.Enumerable.Select(apps.Items, i => i.Name));
+            Assert.Equal(new[] { "game.exe" }, apps.Items.Select(i => i.Name));
             Assert.False(apps.IsEmpty);
 
             // the pattern page's delete button passes the app's name
             apps.DeleteCommand.Execute("game.exe");
             Assert.True(apps.IsEmpty);
             Assert.Empty(DDIC.Read<AppItemModel[]>(EKey.Processes));
+        }
+
+        [Fact]
+        public void TheInvitationPageShowsTheInvitationTextOfItsUser()
+        {
+            var user = api.Register("13800000091", "secret1").Data.UserInfo;
+            DDIC.Write(EKey.Userinfo, user);
+
+            // the address that InvitationWindow opens
+            string page = Get(Default.Domain + Default.InvitationPageUrl + CommandManager.AutoLoginPostfix());
+
+            Assert.Contains("13800000091", page);
+            // what App.OnStartup takes back from the clipboard: 888 and an 8-character code
+            Assert.Matches("value=\"888\\w{8}\"", page);
         }
 
         [Fact]
