@@ -366,18 +366,11 @@ namespace WebApi
         /// </summary>
         private string InvitationPage(string auto)
         {
-            Account account = null;
-            try
-            {
-                int uid = (int)JObject.Parse(RSAService.RSADecrypt(auto))["uid"];
-                lock (lockHelper) { account = accounts.FirstOrDefault(a => a.Uid == uid); }
-            }
-            catch
-            {
-            }
+            int uid = (int)JObject.Parse(RSAService.RSADecrypt(auto))["uid"];
+            Account account;
+            lock (lockHelper) { account = accounts.FirstOrDefault(a => a.Uid == uid); }
             string text = account == null ? "<p>找不到邀请人，请登录后再打开邀请页面</p>"
-                : $"<p>{account.Phone} 的邀请码，复制后发给好友：</p><input readonly value=\"888{account.Uid:D8}\" />"
-                  + $"<button onclick=\"window.clipboardData.setData('Text', '888{account.Uid:D8}')\">复制</button>";
+                : $"<p>{account.Phone} 的邀请码，复制后发给好友：</p><input readonly value=\"888{account.Uid:D8}\" />";
             return "<html><head><meta charset=\"utf-8\"></head><body><p>邀请好友</p>" + text + "</body></html>";
         }
 
