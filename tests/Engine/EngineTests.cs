@@ -102,6 +102,15 @@ namespace bramerio.Tests.Engine
             Assert.True(sent.IsProxy);
             Assert.Contains("game", sent.Tag);
             Assert.Single(DebuguploadHelper.ResponseDictionary);
+
+            // a TCP connection from the last port gets a tunnel of its own, once the heartbeat's is up
+            for (int i = 0; i < 500 && GlobalParameters.GameLineTunnel.ConnectCount == 0; i++) Thread.Sleep(10);
+            int tunnels = GlobalParameters.GameLineTunnel.ConnectCount;
+            Connect("game", App, 65535, "127.0.0.1", 443, 6);
+            FromDriver(Packets.Driver(0x500, IP(App), 65535, IP("127.0.0.1"), 443, 6, Packets.IP(IP(App), IP("127.0.0.1"), 6,
+                new byte[20] { 0xFF, 0xFF, 1, 0xBB, 0, 0, 0, 0, 0, 0, 0, 0, 0x50, 0x02, 0, 0, 0, 0, 0, 0 })));
+            for (int i = 0; i < 500 && GlobalParameters.GameLineTunnel.ConnectCount == tunnels; i++) Thread.Sleep(10);
+            Assert.Equal(tunnels + 1, GlobalParameters.GameLineTunnel.ConnectCount);
         }
 
         [Fact]
@@ -172,6 +181,15 @@ namespace bramerio.Tests.Engine
             Assert.Equal(IP("127.0.0.78"), Algorithm.Bytes.Read.U32(back, 52, true));
             Assert.Equal("local", Encoding.ASCII.GetString(back, 68, back.Length - 68));
             Assert.Equal(1, remote.Received);
+
+            // an answer from a server that was not asked teaches nothing
+            using (var stranger = new UdpClient())
+            {
+                var forged = DnsAnswer(Packets.DnsQuery(0x2003, "forged.game.example"), "127.0.0.99");
+                stranger.Send(forged, forged.Length, "127.0.0.1", GlobalParameters.DnsManager.LocalDnsPort);
+            }
+            Thread.Sleep(300);
+            Assert.Equal(0u, GlobalParameters.DnsManager.GetDomainLocalIP("forged.game.example"));
         }
 
         [Fact]
@@ -244,9 +262,11 @@ namespace bramerio.Tests.Engine
         public void TheDelayProbeMeasuresTheLine()
         {
             var sniffer = new Sniffer(SNIFFER_TYPE.QUICK);
+            // started before its lines are pushed, as a page with no lines yet starts it
+            sniffer.Start();
+            Thread.Sleep(300);
             sniffer.Push(new SnifferUserToken("127.0.0.1", line.UdpPort, 77), ProtocolType.Udp);
             sniffer.Push(new SnifferUserToken("127.0.0.1", line.TcpPort, 77), ProtocolType.Tcp);
-            sniffer.Start();
             Thread.Sleep(2500);
             sniffer.Stop();
 
@@ -258,6 +278,12 @@ namespace bramerio.Tests.Engine
                 Assert.True(info.Delay < 1000);
             }
             Assert.Equal(100, sniffer.GetDelayInformation("127.0.0.2", 1).Lost);
+
+            // started again after a stop, it measures again
+            sniffer.Start();
+            Thread.Sleep(2500);
+            sniffer.Stop();
+            Assert.True(sniffer.GetDelayInformation("127.0.0.1", line.UdpPort).Lost < 25);
         }
 
         static byte[] DnsAnswer(byte[] query, string address)

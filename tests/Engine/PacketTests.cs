@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using IPLib;
 using Xunit;
 
@@ -70,6 +71,12 @@ namespace bramerio.Tests.Engine
             IPv4.RAW_CHECK_SUM(ref tcp, (uint)tcp.Length, false, true);
             Assert.Equal(1280, Algorithm.Bytes.Read.U16(tcp, 40 + 20 + 22, true));
             Assert.True(Packets.ChecksumsHold(tcp, 40));
+
+            // the first fragment of a datagram holds only part of what its checksum covers: it goes out with none
+            var fragment = Packets.UdpFromDriver("10.0.0.2", 5000, "10.0.0.3", 9000, new byte[16]);
+            fragment[46] = 0x20;
+            IPv4.RAW_CHECK_SUM(ref fragment, (uint)fragment.Length, true, false);
+            Assert.Equal(0, Algorithm.Bytes.Read.U16(fragment, 66, true));
         }
 
         [Fact]
@@ -99,7 +106,7 @@ namespace bramerio.Tests.Engine
         }
 
         [Fact]
-        public void DnsNamesAreReadThroughCompressionPointers()
+        public async Task DnsNamesAreReadThroughCompressionPointers()
         {
             var query = Packets.DnsQuery(1, "www.game.example");
             var answer = query.Concat(new byte[] { 0xC0, 12, 0, 1, 0, 1, 0, 0, 0, 60, 0, 4, 1, 2, 3, 4 }).ToArray();
@@ -111,6 +118,12 @@ namespace bramerio.Tests.Engine
             var pointed = DNSHelper.ReadDNSName(answer, (uint)answer.Length, (uint)query.Length, 0);
             Assert.Equal("www.game.example", pointed.Name);
             Assert.Equal(2u, pointed.length);
+
+            // a pointer back to the start of its own name ends the name
+            var loop = query.Take(12).Concat(new byte[] { 1, (byte)'a', 0xC0, 12 }).ToArray();
+            var looped = Task.Run(() => DNSHelper.ReadDNSName(loop, (uint)loop.Length, 12, 0));
+            Assert.Same(looped, await Task.WhenAny(looped, Task.Delay(5000)));
+            Assert.Equal("a", (await looped).Name);
         }
     }
 }

@@ -136,8 +136,8 @@ namespace IPLib
                 dataOffset += cname.length + 10 + datalength;
 
 
-                //提交DNS 记录  
-                if (GlobalParameters.UPLOAD_DEBUG)
+                //提交DNS 记录（最后一条应答记录解析完后提交一次）
+                if (GlobalParameters.UPLOAD_DEBUG && i == xans_count - 1)
                 {
                     string tag = "";
                     var groupType = GlobalParameters.Rules.QueryDomain(qname.Name, ref tag);

@@ -52,7 +52,8 @@ namespace IPLib
                 return;
             }
 
-            Listener = new TcpListener(IPAddress.Any, 0);
+            //连接被重定向到 127.0.0.1，只在本机回环地址上监听
+            Listener = new TcpListener(IPAddress.Loopback, 0);
             Listener.Start();
             ListenPort = (ushort)((IPEndPoint)Listener.LocalEndpoint).Port;
             KLog.INTERMEDIATE($"本地中转监听端口：{ListenPort}");
@@ -111,8 +112,11 @@ namespace IPLib
                 remote.Connect(Algorithm.IPAddress.ToDot(endPort.DstIP), endPort.DstPort);
                 KLog.INTERMEDIATE($"{endPort} 经本地中转");
 
-                ThreadPool.QueueUserWorkItem(_ => Pipe(local, remote));
+                var upload = System.Threading.Tasks.Task.Run(() => Pipe(local, remote));
                 Pipe(remote, local);
+                upload.Wait();
+                local.Close();
+                remote.Close();
             }
             catch (Exception ex)
             {

@@ -267,10 +267,11 @@ namespace IPLib
             foreach (var item in L)
                 if (token.ServerIPAddress == item.UserToken.ServerIPAddress && token.Port == item.UserToken.Port)
                     return;
+            //复制后替换，不影响正在遍历的探测循环
             if (protocol == ProtocolType.Tcp)
-                L.Add(new TCP(token));
+                L = new(L) { new TCP(token) };
             else
-                L.Add(new UDP(token));
+                L = new(L) { new UDP(token) };
         }
 
         /// <summary>
@@ -280,6 +281,8 @@ namespace IPLib
         {
             if (IsStart)
                 return;
+            //停止时已关闭的连接重新创建
+            L = L.ConvertAll(item => item.Sockfd is not null ? item : item.Protocol == ProtocolType.Tcp ? new TCP(item.UserToken) : (ISocket)new UDP(item.UserToken));
             IsStart = true;
             ThreadPool.QueueUserWorkItem(SendLoop);
             ThreadPool.QueueUserWorkItem(ReceiveLoop);
@@ -331,7 +334,7 @@ namespace IPLib
             var timestamp = Stopwatch.GetTimestamp();
             Thread.Sleep(100);
             var interval = (Stopwatch.GetTimestamp() - timestamp) / 100;
-            var one_interval = (SEND_PACKET_TIME_MS - 100) * interval / (100 * L.Count);
+            var one_interval = (SEND_PACKET_TIME_MS - 100) * interval / (100 * Math.Max(L.Count, 1));
 
             while (IsStart)
             {

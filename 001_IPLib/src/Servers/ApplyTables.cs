@@ -36,7 +36,7 @@ namespace IPLib
 
         public void AdditionApplicationMapping(string applicationName, IPQuintetToken ipQuintet)
         {
-            if (Applications.Contains(applicationName))
+            if (Applications.Contains(applicationName.ToLower()))
             {
                 IPQuintetTokenSet.Add(ipQuintet);
             }

@@ -12,7 +12,7 @@ namespace IPLib
         /// <param name="args"></param>
         public static String Command(String filename, String args)
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = filename;
             process.StartInfo.Arguments = args;
             process.StartInfo.UseShellExecute = false;
@@ -22,13 +22,15 @@ namespace IPLib
             process.StartInfo.CreateNoWindow = true;
             process.Start();
 
+            //同时读取错误输出，避免子进程写满错误输出管道后阻塞
+            var error = process.StandardError.ReadToEndAsync();
             var msg = process.StandardOutput.ReadToEnd();
             if (!String.IsNullOrWhiteSpace(msg))
             {
                 msg = msg.Trim('\r', '\n');
             }
 
-            var msg2 = process.StandardError.ReadToEnd();
+            var msg2 = error.Result;
             if (!String.IsNullOrWhiteSpace(msg2))
             {
                 msg2 = msg2.Trim('\r', '\n');

@@ -21,6 +21,9 @@ namespace IPLib
 
             UInt32 realLength = 0;
 
+            //当前这段名字的起点，压缩指针只能指向它之前
+            UInt32 start = offset;
+
             DNSName name = new DNSName();
 
             //可读取的数据边界
@@ -60,12 +63,13 @@ namespace IPLib
                     UInt32 newDNS = (UInt32)((value & 0x3FFF) + base_t);
 
                     //防卡死
-                    if (newDNS >= dns || newDNS >= ip_end)
+                    if (newDNS >= start || newDNS >= ip_end)
                     {
                         break;
                     }
 
                     dns = ((UInt32)(value & 0x3FFF) + base_t);
+                    start = dns;
 
                 }
                 else

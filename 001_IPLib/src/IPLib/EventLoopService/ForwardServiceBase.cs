@@ -14,8 +14,8 @@ namespace IPLib
     {
         public ForwardServiceBase() : base()
         {
-            TCPSocketAsyncs = new ISocketAsync[65535];
-            UDPSocketAsyncs = new ISocketAsync[65535];
+            TCPSocketAsyncs = new ISocketAsync[65536];
+            UDPSocketAsyncs = new ISocketAsync[65536];
             SocketAsync = CreateSocket();
             SocketTimer = new System.Timers.Timer(5 * 1000);
             SocketTimer.Elapsed += OnSocketTimerCallback;
@@ -27,7 +27,7 @@ namespace IPLib
         {
             try
             {
-                for (int i = 0; i < 65535; i++)
+                for (int i = 0; i < 65536; i++)
                 {
                     try
                     {
@@ -39,7 +39,7 @@ namespace IPLib
                         {
                             System.Net.IPEndPoint iPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, i);
                             System.Net.Sockets.Socket sock = new System.Net.Sockets.Socket(iPEndPoint.AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
-                            sock.Bind(iPEndPoint);
+                            try { sock.Bind(iPEndPoint); } catch { sock.Close(); throw; }
                             try
                             {
                                 sock.Close();
@@ -89,7 +89,7 @@ namespace IPLib
         {
             try
             {
-                for (int i = 0; i < 65535; i++)
+                for (int i = 0; i < 65536; i++)
                 {
                     try
                     {

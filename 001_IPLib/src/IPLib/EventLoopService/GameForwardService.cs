@@ -56,7 +56,7 @@ namespace IPLib
                 }
                 e.Log.Add($"多倍发包：{GlobalParameters.GameLineTunnel.Multiple}");
             }
-            else
+            else if (socket != null)
             {
                 GlobalParameters.GameLineTunnel.TrafficStatistics.TotalSend += e.Buff.Length;
                 socket?.Send(e.Buff);

@@ -54,7 +54,7 @@ namespace IPLib
                 }
                 e.Log.Add($"多倍发包：{GlobalParameters.MovieLineTunnel.Multiple}");
             }
-            else
+            else if (socket != null)
             {
                 GlobalParameters.MovieLineTunnel.TrafficStatistics.TotalSend += e.Buff.Length;
                 socket?.Send(e.Buff);

@@ -47,6 +47,11 @@ namespace IPLib
 
         private ConcurrentDictionary<string, DateTime> FirstDomainQueryTimeDictionary { get; set; }
 
+        /// <summary>
+        /// 已发出、尚未应答的查询：DNS服务器地址:端口#事务ID
+        /// </summary>
+        private ConcurrentDictionary<string, bool> PendingQueryDictionary { get; set; } = new ConcurrentDictionary<string, bool>();
+
         private byte[] RecvBuffer { get; set; } = new byte[65535];
         public LocalDnsManager()
         {
@@ -180,6 +185,7 @@ namespace IPLib
             catch (Exception ex)
             {
                 KLog.XDNS("创建本地DNS服务器失败！" + ex.Message);
+                DnsSocket?.Close();
                 LocalDnsPort = 0;
             }
 
@@ -194,6 +200,7 @@ namespace IPLib
                 uint dnsLength = e.IPPacketLength - 28;
                 byte[] dnsPacket = new byte[dnsLength];
                 Array.Copy(e.Buff, e.IPStartingOffset + 28, dnsPacket, 0, dnsLength);
+                PendingQueryDictionary[$"{ip}:{port}#{Algorithm.Bytes.Read.U16(dnsPacket, 0, true)}"] = true;
                 DnsSocket.Send(dnsPacket, (int)dnsLength, ip, port);
             }
             catch (Exception ex)
@@ -210,7 +217,8 @@ namespace IPLib
                 {
                     IPEndPoint point = null;
                     byte[] buff = DnsSocket.Receive(ref point);
-                    if (buff == null || buff.Length == 0)
+                    //只接受已发出查询的服务器对该查询的应答
+                    if (buff == null || buff.Length < 2 || !PendingQueryDictionary.TryRemove($"{point}#{Algorithm.Bytes.Read.U16(buff, 0, true)}", out _))
                     {
                         continue;
                     }

@@ -144,7 +144,8 @@ namespace IPLib
                 bool willRaiseEvent = Socket.ReceiveAsync(e);
                 if (!willRaiseEvent)
                 {
-                    OnReceiveCompleted(e);
+                    //同步完成时交给线程池处理，避免接收与处理互相递归
+                    System.Threading.ThreadPool.QueueUserWorkItem(_ => OnReceiveCompleted(e));
                 }
             }
             catch (Exception exc)
@@ -311,16 +312,15 @@ namespace IPLib
         {
             try
             {
+                Socket.EndConnect(ar);
 
                 var tarEndPoint = (IPEndPoint)Socket.RemoteEndPoint;
                 var localEndPoint = (IPEndPoint)Socket.LocalEndPoint;
                 KLog.EVENTLOOP($"{localEndPoint.Address.ToString()}:{localEndPoint.Port} -> {tarEndPoint.Address.ToString()}:{tarEndPoint.Port} 已连接");
-
-                Socket.EndConnect(ar);
             }
             catch (Exception exc)
             {
-                State = SocketState.RecvException;
+                State = SocketState.ConnectException;
                 KLog.ERROR($"{exc}");
                 return;
             }

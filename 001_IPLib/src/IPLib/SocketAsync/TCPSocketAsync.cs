@@ -26,7 +26,7 @@ namespace IPLib
             Array.Copy(e.Buffer, e.Offset, buffRecv, 0, e.BytesTransferred);
             TemporaryBuffer.AddRange(buffRecv);
 
-            while (TemporaryBuffer.Count > 32)
+            while (TemporaryBuffer.Count >= 32)
             {
                 byte[] headPart = TemporaryBuffer.GetRange(0, 32).ToArray();
                 Algorithm.EncryptionAndDecryption.DecryptionHeader(headPart, 0);

@@ -342,7 +342,7 @@ namespace IPLib
             sum += (ip_len - headerLength);
             for (uint i = headerLength; i < ip_len; i += 2)
             {
-                if (i == 36)
+                if (i == headerLength + 16)
                 {
                     continue;
                 }
@@ -388,7 +388,7 @@ namespace IPLib
             sum += (ip_len - headerLength);
             for (uint i = headerLength; i < ip_len; i += 2)
             {
-                if (i == 26)
+                if (i == headerLength + 6)
                 {
                     continue;
                 }
@@ -426,7 +426,7 @@ namespace IPLib
             ushort icmpLen = (ushort)IP_HEADER_LENGTH(ipPacket[offset]);
             for (uint i = icmpLen; i < ipLen; i += 2)
             {
-                if ((i == 22))//跳过校验和所在的两个字节
+                if ((i == icmpLen + 2))//跳过校验和所在的两个字节
                 {
                     continue;
                 }
@@ -458,6 +458,8 @@ namespace IPLib
                 Algorithm.Bytes.Write.U16(buff, 50, ipChecksum);
 
                 byte ip_protocol = Algorithm.Bytes.Read.U08(buff, 49);
+                //传输层首部起点（IP首部可能带选项）
+                uint transport = CONSTANTS.HEADER_LENGTH.USER_PACKET + (uint)IP_HEADER_LENGTH(buff[CONSTANTS.HEADER_LENGTH.USER_PACKET]);
                 ushort offset_flags = Algorithm.Bytes.Read.U16(buff, 46, true);
                 if ((offset_flags & 0x1FFF) != 0)
                 {
@@ -473,7 +475,7 @@ namespace IPLib
 
                     //计算TCP校验和  
                     ushort tcpChecksum = IPv4.TCP_CHECKSUM(buff, CONSTANTS.HEADER_LENGTH.USER_PACKET, nRecv - CONSTANTS.HEADER_LENGTH.USER_PACKET);
-                    Algorithm.Bytes.Write.U16(buff, 0x4c, tcpChecksum);
+                    Algorithm.Bytes.Write.U16(buff, transport + 16, tcpChecksum);
                     return;
                 }
                 if (ip_protocol == (byte)ProtocolType.Udp)
@@ -482,12 +484,13 @@ namespace IPLib
                     {
                         //计算UDP校验和  
                         ushort udpChecksum = IPv4.UDP_CHECKSUM(buff, CONSTANTS.HEADER_LENGTH.USER_PACKET, nRecv - CONSTANTS.HEADER_LENGTH.USER_PACKET);
-                        Algorithm.Bytes.Write.U16(buff, 0x42, udpChecksum);
+                        Algorithm.Bytes.Write.U16(buff, transport + 6, udpChecksum);
                         return;
                     }
-                    else if (!isSendOut && (offset_flags & 0x2000) != 0)
+                    else if ((offset_flags & 0x2000) != 0)
                     {
-                        Algorithm.Bytes.Write.U16(buff, 0x42, 0);
+                        //首个分片只有整个数据报的一部分，无法计算校验和，置0表示不校验
+                        Algorithm.Bytes.Write.U16(buff, transport + 6, 0);
                         return;
                     }
                     else
@@ -495,7 +498,7 @@ namespace IPLib
                         //计算UDP校验和  
 
                         ushort udpChecksum = IPv4.UDP_CHECKSUM(buff, CONSTANTS.HEADER_LENGTH.USER_PACKET, nRecv - CONSTANTS.HEADER_LENGTH.USER_PACKET);
-                        Algorithm.Bytes.Write.U16(buff, 0x42, udpChecksum);
+                        Algorithm.Bytes.Write.U16(buff, transport + 6, udpChecksum);
                     }
                     return;
                 }
@@ -504,7 +507,7 @@ namespace IPLib
                     //计算ICMP校验和  
 
                     ushort icmpChecksum = IPv4.ICMP_CHECKSUM(buff, CONSTANTS.HEADER_LENGTH.USER_PACKET, nRecv - CONSTANTS.HEADER_LENGTH.USER_PACKET);
-                    Algorithm.Bytes.Write.U16(buff, 0x3E, icmpChecksum);
+                    Algorithm.Bytes.Write.U16(buff, transport + 2, icmpChecksum);
                     return;
                 }
             }
@@ -542,7 +545,7 @@ namespace IPLib
                     break;
                 }
 
-                if (data[ptmp] == CONSTANTS.TCP.OPTION.MSS.VALUE && (pend - 1 >= CONSTANTS.TCP.OPTION.MSS.LENGTH) && data[ptmp + 1] == 4 && BytesHelper.ReadUInt16(data, ptmp + 2, true) > CONSTANTS.TCP.OPTION.MSS.MAX)
+                if (data[ptmp] == CONSTANTS.TCP.OPTION.MSS.VALUE && (pend - ptmp >= CONSTANTS.TCP.OPTION.MSS.LENGTH) && data[ptmp + 1] == 4 && BytesHelper.ReadUInt16(data, ptmp + 2, true) > CONSTANTS.TCP.OPTION.MSS.MAX)
                 {
                     data[ptmp + 3] = System.Convert.ToByte(0);
                     data[ptmp + 2] = System.Convert.ToByte(5);

@@ -56,8 +56,9 @@ namespace IPLib
                     {
                         if (_instance == null)
                         {
-                            _instance = new LocalLog();
-                            _instance.Init();
+                            var log = new LocalLog();
+                            log.Init();
+                            _instance = log;
                         }
                     }
                 }

@@ -16,7 +16,7 @@ namespace IPLib
 
             try
             {
-                FileStream file = new FileStream(path, FileMode.Open);
+                using FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
                 byte[] retVal = sha1.ComputeHash(file);

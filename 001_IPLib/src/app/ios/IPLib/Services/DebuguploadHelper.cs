@@ -50,7 +50,7 @@ namespace IPLib
                 iPItemModel.PacketCount += 1;
                 iPItemModel.PacketBytes += ipLen;
 
-                if (iPItemModel.Tag?.Contains("#") == false && !string.IsNullOrWhiteSpace(tag))
+                if (iPItemModel.Tag?.Contains("#") != true && !string.IsNullOrWhiteSpace(tag))
                 {
                     iPItemModel.Tag = $"# {tag} #{iPItemModel.Tag}";
                 }
@@ -95,7 +95,7 @@ namespace IPLib
                 iPItemModel.PacketCount += 1;
                 iPItemModel.PacketBytes += ipLen;
 
-                if (iPItemModel.Tag?.Contains("#") == false && !string.IsNullOrWhiteSpace(tag))
+                if (iPItemModel.Tag?.Contains("#") != true && !string.IsNullOrWhiteSpace(tag))
                 {
                     iPItemModel.Tag = $"# {tag} #{iPItemModel.Tag}";
                 }
