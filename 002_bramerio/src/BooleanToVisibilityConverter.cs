@@ -15,7 +15,7 @@ namespace bramerio {
             if (parameter.ToString().ToLower() == "revert") {
                 return (bool)value ? Visibility.Collapsed : Visibility.Visible;
             }
-            return (bool)value ? Visibility.Visible : parameter.ToString().ToLower() == "hidden" ? Visibility.Collapsed : Visibility.Hidden;
+            return (bool)value ? Visibility.Visible : parameter.ToString().ToLower() == "hidden" ? Visibility.Hidden : Visibility.Collapsed;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

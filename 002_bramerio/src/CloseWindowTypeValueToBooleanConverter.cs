@@ -20,6 +20,10 @@ namespace bramerio {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
+            // 取消选中的选项不改写所选的值
+            if (value is bool isChecked && !isChecked) {
+                return System.Windows.Data.Binding.DoNothing;
+            }
             return !(parameter is CloseWindowType)
                 ? CloseWindowType.HideToTray
                 : (CloseWindowType)parameter;

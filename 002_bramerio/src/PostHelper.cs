@@ -56,10 +56,10 @@ namespace bramerio {
 			request.ServicePoint.Expect100Continue = false;
 			request.Timeout = 60 * 1000;
 			request.Proxy = null;
-			Stream stream = request.GetRequestStream();
+			using Stream stream = request.GetRequestStream();
 			stream.Write(data, 0, data.Length);
 			stream.Close();
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+			using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 			string result = (new StreamReader(response.GetResponseStream())).ReadToEnd();
 			response.Close();
 			request.Abort();
@@ -84,10 +84,10 @@ namespace bramerio {
 			request.ServicePoint.Expect100Continue = false;
 			request.Timeout = 60 * 1000;
 			request.Proxy = null;
-			Stream stream = request.GetRequestStream();
+			using Stream stream = request.GetRequestStream();
 			stream.Write(data, 0, data.Length);
 			stream.Close();
-			HttpWebResponse rsp = (HttpWebResponse)request.GetResponse();
+			using HttpWebResponse rsp = (HttpWebResponse)request.GetResponse();
 			string result = (new StreamReader(rsp.GetResponseStream())).ReadToEnd();
 			rsp.Close();
 			return ParseWebReturnValue<T>(result);
@@ -147,7 +147,7 @@ namespace bramerio {
 						}
 					} catch (Exception ex) {
 						if(ex.GetType() == typeof(WebException) && ((WebException)ex).Status == WebExceptionStatus.Timeout){
-							count += 1;
+							System.Threading.Interlocked.Increment(ref count);
 						}
 						LOG.DEBUG(string.Format("请求域名{0}异常{1}", obj, ex.Message));
 					}
@@ -183,7 +183,8 @@ namespace bramerio {
 				request.Method = "GET";
 				request.ContentType = "application/x-www-form-urlencoded";
 				request.Timeout = timeout;
-				Stream s = request.GetResponse().GetResponseStream();
+				using WebResponse response = request.GetResponse();
+				Stream s = response.GetResponseStream();
 				StreamReader sr = new StreamReader(s);
 				str = sr.ReadToEnd();
 				sr.Close();

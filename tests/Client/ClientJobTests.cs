@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace bramerio.Tests.Client
@@ -243,6 +244,20 @@ namespace bramerio.Tests.Client
         }
 
         [Fact]
+        public void TheAutoStartSettingComesBackAtTheNextStart()
+        {
+            Application.IsAutoStart = false;
+            // the main window saves its settings as it closes; the next start begins from the default, then loads them
+            Application.UnloadedCommand.Execute(null);
+            Application.IsAutoStart = true;
+            Application.LoadedCommand.Execute(null);
+            Assert.False(Application.IsAutoStart);
+
+            Application.IsAutoStart = true;
+            Application.UnloadedCommand.Execute(null);
+        }
+
+        [Fact]
         public void ImportedAppsShowOnThePatternPageAndItsDeleteRemovesThem()
         {
             var apps = api.Get<PatternViewModel>().App;
@@ -278,12 +293,17 @@ namespace bramerio.Tests.Client
         }
 
         [Fact]
-        public void ThePlaceOfOwnershipWindowShowsWhatTheCheckPrints()
+        public async Task ThePlaceOfOwnershipWindowShowsWhatTheCheckPrints()
         {
             var placeOfOwnership = new PlaceOfOwnershipViewModel();
             placeOfOwnership.LoadedCommand.Execute(null);
             WebApiFixture.WaitFor(() => !placeOfOwnership.IsBusy);
             Assert.Contains(Environment.MachineName, placeOfOwnership.Text);
+
+            // a check that fills its error output still ends and hands back what it printed
+            var check = Task.Run(() => IPLib.CommandHelper.Command("sh", "-c \"head -c 200000 /dev/zero >&2; echo done\""));
+            Assert.Same(check, await Task.WhenAny(check, Task.Delay(20000)));
+            Assert.Equal("done", await check);
         }
     }
 }

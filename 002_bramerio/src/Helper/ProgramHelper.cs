@@ -39,9 +39,13 @@ namespace bramerio
                             bitmap.Save(savePath, ImageFormat.Png);
                         }
 
-                        DestroyIcon(bIcons[i]);
                         break;
                     }
+                }
+                //释放提取出的全部图标
+                foreach (IntPtr hIcon in bIcons)
+                {
+                    DestroyIcon(hIcon);
                 }
             }
             catch

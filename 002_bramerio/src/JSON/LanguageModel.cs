@@ -8,31 +8,37 @@ namespace bramerio
         /// <summary>
         /// 登陆主标题
         /// </summary>
+        [DataMember]
         public string LOGIN_MAIN_TITLE { get; set; }
 
         /// <summary>
         /// 登陆副标题
         /// </summary>
+        [DataMember]
         public string LOGIN_SUBHEAD { get; set; }
 
         /// <summary>
         /// 登陆界面用户名提示
         /// </summary>
+        [DataMember]
         public string LOGIN_ENTER_USERNAME { get; set; }
 
         /// <summary>
         /// 登陆界面密码
         /// </summary>
+        [DataMember]
         public string LOGIN_ENTER_PASSWORD { get; set; }
 
         /// <summary>
         /// 登陆界面自动登陆
         /// </summary>
+        [DataMember]
         public string LOGIN_AUTO_LOGIN { get; set; }
 
         /// <summary>
         /// 登陆界面忘记密码
         /// </summary>
+        [DataMember]
         public string LOGIN_FORGET_PASSWORD { get; set; }
 
         public LanguageModel()

@@ -158,13 +158,21 @@ namespace bramerio {
                         return;
                     }
                     AppItemModel model = APPsItemModelHelper.GetAPPsItemModel(path);
+                    if (model == null) {
+                        continue;
+                    }
+                    bool isFound = false;
                     foreach (var item in Items) {
                         if (item.Type == AppItemType.Add) {
                             continue;
                         }
                         if (item.Data.Name == model.Name) {
-                            return;
+                            isFound = true;
+                            break;
                         }
+                    }
+                    if (isFound) {
+                        continue;
                     }
                     Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                         AddItem(new ImportApplicationsItemViewModel() { Name = model.Name, Icon = model.Icon, Data = model, IsChecked = true, Type = AppItemType.Normal });

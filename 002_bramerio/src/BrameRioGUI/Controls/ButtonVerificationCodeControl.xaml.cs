@@ -63,6 +63,8 @@ namespace bramerio
             mTimer.AutoReset = true;
 
             this.Unloaded += ButtonVerificationCodeControl_Unloaded;
+            // 再次加载时恢复卸载时移除的倒计时
+            this.Loaded += (s, e) => { mTimer.Elapsed -= TimerCallBack; mTimer.Elapsed += TimerCallBack; };
         }
 
         void ButtonVerificationCodeControl_Unloaded(object sender, System.Windows.RoutedEventArgs e)

@@ -107,6 +107,8 @@ namespace bramerio
             InitializeComponent();
             LayoutUpdated += Inner_LayoutUpdated;
             Unloaded += Inner_Unloaded;
+            // 卸载后再次加载时重新创建定时器
+            Loaded += (s, e) => { if (timer == null) { LayoutUpdated -= Inner_LayoutUpdated; LayoutUpdated += Inner_LayoutUpdated; } };
             IsVisibleChanged += Inner_IsVisibleChanged;
         }
 

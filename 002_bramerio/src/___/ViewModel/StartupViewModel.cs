@@ -62,7 +62,7 @@ namespace bramerio
                         {
                             var serverTimestamp = DateTime.Parse(timestampResponse.Data.Timestamp);
                             int timeDifferenceSeconds = Convert.ToInt32((DateTime.Now - serverTimestamp).TotalSeconds);
-                            if (timeDifferenceSeconds < 300)//5分钟的时间戳误差都不修正
+                            if (Math.Abs(timeDifferenceSeconds) < 300)//5分钟的时间戳误差都不修正
                             {
                                 timeDifferenceSeconds = 0;
                             }

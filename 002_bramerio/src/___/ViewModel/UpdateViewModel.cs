@@ -100,6 +100,8 @@ namespace bramerio
                     {
                         Directory.CreateDirectory(oldDir);
                     }
+                    //创建根目录下对应的目录
+                    Directory.CreateDirectory(tmp.Replace(myNewDir, System.Environment.CurrentDirectory));
 
                     //遍历子文件
                     string[] files = Directory.GetFiles(tmp);
@@ -136,7 +138,7 @@ namespace bramerio
                     //覆盖新文件到原目录根目录
                     try
                     {
-                        File.Copy(tmp, oldFileDirPath);
+                        File.Copy(tmp, oldFileDirPath, true);
                     }
                     catch
                     {

@@ -33,7 +33,8 @@ namespace bramerio
                 Format = BarcodeFormat.QR_CODE,
                 Options = options
             };
-            var hBitmap = barcodeWriter.Write(info).GetHbitmap();
+            using var bitmap = barcodeWriter.Write(info);
+            var hBitmap = bitmap.GetHbitmap();
             var wpfBitmap = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
 

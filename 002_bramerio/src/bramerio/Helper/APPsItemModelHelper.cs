@@ -18,6 +18,11 @@ namespace bramerio
             if (fileInfo.Extension == ".lnk")
             {
                 temp = FileHelper.GetLinkFileRealPath(path);
+                //快捷方式的目标无法解析
+                if (string.IsNullOrEmpty(temp))
+                {
+                    return null;
+                }
             }
 
             AppItemModel model = new AppItemModel();

@@ -10,7 +10,7 @@ namespace bramerio
         {
             try
             {
-                OpenFileDialog openFileDialog = new OpenFileDialog();
+                using OpenFileDialog openFileDialog = new OpenFileDialog();
                 openFileDialog.Title = title;
                 openFileDialog.Filter = filter;
                 openFileDialog.FileName = string.Empty;

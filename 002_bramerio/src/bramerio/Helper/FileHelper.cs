@@ -96,7 +96,7 @@ namespace bramerio
 
                 }
             }
-            WebClient webclient = new WebClient();
+            using WebClient webclient = new WebClient();
             webclient.DownloadFile(url, savePath);
             string newSha1 = Sha1Helper.FileSha1(savePath);
             if (string.Equals(sha1, newSha1, StringComparison.CurrentCultureIgnoreCase))

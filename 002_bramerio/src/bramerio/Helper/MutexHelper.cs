@@ -23,6 +23,7 @@ namespace bramerio
             }
             if (!createdNew)
             {
+                _Mutex?.Dispose();
                 _Mutex = null;
             }
             return createdNew;

@@ -14,8 +14,8 @@ namespace bramerio
             }
             try
             {
-                FileStream fileStream = new FileStream(path, FileMode.Open);
-                SHA1CryptoServiceProvider sHA1 = new SHA1CryptoServiceProvider();
+                using FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                using SHA1CryptoServiceProvider sHA1 = new SHA1CryptoServiceProvider();
                 byte[] bytes = sHA1.ComputeHash(fileStream);
                 fileStream.Close();
                 StringBuilder stringBuilder = new StringBuilder();

@@ -30,7 +30,7 @@ namespace bramerio
             {
                 if (_SearchContent != value)
                 {
-                    _SearchContent = value;
+                    Set(() => SearchContent, ref _SearchContent, value);
                     RestartSearch();
                 }
                 Set(() => SearchContent, ref _SearchContent, value);

@@ -94,7 +94,7 @@ namespace bramerio
                     try
                     {
                         var username = Username;
-                        if (!SecurityManager.LeaglPhone(Username))
+                        if (!SecurityManager.LeaglPhone(username))
                         {
                             throw new Exception(DialogContentMessage.PhoneFormatError);
                         }
@@ -106,7 +106,7 @@ namespace bramerio
                         {
                             throw new Exception(DialogContentMessage.PasswordFormatError);
                         }
-                        var model = WebService.CheckPhoneVerificationCode(DDIC.Read<string>(EKey.DialingCode), Username, VerificationCode, 4);
+                        var model = WebService.CheckPhoneVerificationCode(DDIC.Read<string>(EKey.DialingCode), username, VerificationCode, 4);
                         if (model.Code != 0)
                         {
                             throw new Exception(model.Msg);

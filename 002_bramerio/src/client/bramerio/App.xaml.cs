@@ -100,7 +100,7 @@ namespace bramerio
         {
         }
       }
-      ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+      ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
       if (e.Args.Length > 0)
       {
         if (e.Args[0] == "/self")

@@ -107,10 +107,13 @@ namespace bramerio
                         return;
                     }
                     var item = APPsItemModelHelper.GetAPPsItemModel(fileName);
+                    if (item == null) continue;
+                    bool isFound = false;
                     foreach (var i in Items)
                     {
-                        if (i.Data.Name == item.Name) return;
+                        if (i.Data.Name == item.Name) { isFound = true; break; }
                     }
+                    if (isFound) continue;
                     Items.Add(new AppItemViewModel(item));
                     Save();
                     IsEmpty = false;

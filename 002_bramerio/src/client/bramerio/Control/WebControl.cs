@@ -105,6 +105,7 @@ namespace bramerio
         {
             if (IsLoad)
             {
+                WebBrowser.Visibility = Visibility.Visible;
                 return;
             }
 

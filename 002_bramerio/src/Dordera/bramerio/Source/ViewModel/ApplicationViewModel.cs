@@ -210,6 +210,7 @@ namespace bramerio
             DDIC.LoadFromLocal(EKey.NeedSaveLocalKeys);
 
             IsAutoLogin = DDIC.Read<bool>(EKey.IsAutoLogin);
+            IsAutoStart = DDIC.Read<bool>(EKey.IsAutoStart);
             IsAgreeAgreement = DDIC.Read<bool>(EKey.IsAgreeAgreement);
 
             CloseWindowType = DDIC.Read<CloseWindowType>(EKey.CloseWindowOperation);
