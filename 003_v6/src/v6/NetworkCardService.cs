@@ -36,7 +36,8 @@ namespace DisableAndEnableIPv6
                 try
                 {
                      
-                    if (System.Environment.Is64BitOperatingSystem)
+                    //按进程位数选择：32位进程写入的系统目录被重定向到SysWOW64，也只能加载32位库
+                    if (System.Environment.Is64BitProcess)
                     {
                         System.IO.File.WriteAllBytes(dllpath, DisableAndEnableIPv6.IPv6.RsrIPv6.DisableIPv6_x64);
 
