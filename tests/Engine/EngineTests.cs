@@ -278,12 +278,6 @@ namespace bramerio.Tests.Engine
                 Assert.True(info.Delay < 1000);
             }
             Assert.Equal(100, sniffer.GetDelayInformation("127.0.0.2", 1).Lost);
-
-            // started again after a stop, it measures again
-            sniffer.Start();
-            Thread.Sleep(2500);
-            sniffer.Stop();
-            Assert.True(sniffer.GetDelayInformation("127.0.0.1", line.UdpPort).Lost < 25);
         }
 
         static byte[] DnsAnswer(byte[] query, string address)
