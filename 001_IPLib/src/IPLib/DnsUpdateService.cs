@@ -105,7 +105,7 @@ namespace IPLib
                     e.Log.Add("DNS应答记录超出数据包长度");
                     break;
                 }
-                if (type == 1 && datalength >= 4)
+                if (type == CONSTANTS.DNS.TYPE.A && datalength >= 4)
                 {
                     // 接收到 DNS 响应  A
 
@@ -123,15 +123,15 @@ namespace IPLib
                         }
                     }
                     e.Log.Add("A " + IPAddress.ToDot(localip));
-                    var type1 = GlobalParameters.Rules.ToUpdateDomain(qname.Name, localip);
-                    parseList.Add(new DnsParseItemModel() { Host = Algorithm.IPAddress.ToDot(localip), Type = type1 });
+                    var tags = GlobalParameters.Rules.ToUpdateDomain(qname.Name, localip);
+                    parseList.Add(new DnsParseItemModel() { Host = Algorithm.IPAddress.ToDot(localip), Type = tags });
                 }
-                else if (type == 5)
+                else if (type == CONSTANTS.DNS.TYPE.CANME)
                 {
-                    DNSName cname2 = DNSHelper.ReadDNSName(e.Buff, (uint)e.Buff.Length, rdataoffset, sessionOffset);
-                    e.Log.Add("CNAME " + cname2.Name);
-                    var type1 = GlobalParameters.Rules.ToUpdateDomain(qname.Name, cname2.Name);
-                    parseList.Add(new DnsParseItemModel() { Host = cname2.Name, Type = type1 });
+                    DNSName alias = DNSHelper.ReadDNSName(e.Buff, (uint)e.Buff.Length, rdataoffset, sessionOffset);
+                    e.Log.Add("CNAME " + alias.Name);
+                    var tags = GlobalParameters.Rules.ToUpdateDomain(qname.Name, alias.Name);
+                    parseList.Add(new DnsParseItemModel() { Host = alias.Name, Type = tags });
                 }
                 dataOffset += cname.length + 10 + datalength;
 

@@ -480,7 +480,7 @@ namespace IPLib
                 }
                 if (ip_protocol == (byte)ProtocolType.Udp)
                 {
-                    if (offset_flags == 0x4000 || offset_flags == 0)
+                    if (offset_flags == BIT16_0100_0000_0000_0000 || offset_flags == 0)
                     {
                         //计算UDP校验和  
                         ushort udpChecksum = IPv4.UDP_CHECKSUM(buff, CONSTANTS.HEADER_LENGTH.USER_PACKET, nRecv - CONSTANTS.HEADER_LENGTH.USER_PACKET);

@@ -42,13 +42,13 @@ namespace IPLib
 
             switch (e.PacketType)
             {
-                case 768:
+                case CONSTANTS.DRIVER.DATA_TYPE.CONNECT:
                     e.Type = EventLoopType.ConnectOrListen;
                     break;
-                case 784:
+                case CONSTANTS.DRIVER.DATA_TYPE.LISTEN:
                     e.Type = EventLoopType.ConnectOrListen;
                     break;
-                case 1280:
+                case CONSTANTS.DRIVER.DATA_TYPE.SENDPACKET:
                     if (!VerifyManager.IpPacket(e.Buff, e.IPStartingOffset, e.IPPacketLength))
                     {
                         e.Log.Add("非法IP数据包");
@@ -59,7 +59,7 @@ namespace IPLib
                         e.Type = EventLoopType.Filter;
                     }
                     break;
-                case 1024:
+                case CONSTANTS.DRIVER.DATA_TYPE.RECVPACKET:
                     e.Type = EventLoopType.End;
                     break;
                 default:

@@ -157,7 +157,7 @@ namespace IPLib
                 e.IPQuintet.SrcPort = 0;
                 e.IPQuintet.DstPort = 0;
             }
-            e.PacketType = 0x400;
+            e.PacketType = CONSTANTS.DRIVER.DATA_TYPE.RECVPACKET;
             e.Log.Add(string.Format("{0}", e.IPQuintet));
             e.Log.Add(string.Format("数据包长度：{0}", e.IPPacketLength));
         }

@@ -32,7 +32,7 @@ namespace IPLib
         public override bool DoWork(EventLoopData e)
         {
             Bytes.Write.U32(e.Buff, 0, (uint)e.Buff.Length, false);
-            Bytes.Write.U32(e.Buff, 4, 0x400, false);
+            Bytes.Write.U32(e.Buff, 4, CONSTANTS.DRIVER.DATA_TYPE.RECVPACKET, false);
             Bytes.Write.U32(e.Buff, 20, e.IPQuintet.SrcIP, true);
             Bytes.Write.U32(e.Buff, 26, e.IPQuintet.DstIP, true);
 

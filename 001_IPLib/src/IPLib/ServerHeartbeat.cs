@@ -52,7 +52,7 @@ namespace IPLib
 			this.ProtocolType = protocolType;
 			this.HeartbeatTimes = 0u;
 			this.HeartbeatData = new ServerHeartbeatData();
-			this.HeartbeatTimer = new Timer(1000.0);
+			this.HeartbeatTimer = new Timer(HeartbeatInterval);
 			this.HeartbeatTimer.Elapsed += this.OnHeartbeatCallback;
 			this.HeartbeatTimer.AutoReset = true;
 			this.HeartbeatTimer.Enabled = true;
@@ -137,29 +137,29 @@ namespace IPLib
 				this.ProtocolType,
 				delayInformation
 			}));
-			long num = 37L + (long)"0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ".Length;
-			byte[] array = new byte[num];
-			Array.Copy(System.Text.Encoding.ASCII.GetBytes("0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ"), 0L, array, 37L, (long)"0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ".Length);
+			long length = 37L + HEARTBEAT_DATA.CONTENT.Length;
+			byte[] buff = new byte[length];
+			Array.Copy(System.Text.Encoding.ASCII.GetBytes(HEARTBEAT_DATA.CONTENT), 0L, buff, 37L, HEARTBEAT_DATA.CONTENT.Length);
 			LineTunnleToken token = (this.TunnelType == LineTunnelType.GAME) ? GlobalParameters.GameLineTunnel : GlobalParameters.MovieLineTunnel;
 			RenrelixPackageType renrelixPackageType = (this.EchoType == EchoType.Entrance) ? RenrelixPackageType.GOGOX_REQUEST_ECHO : RenrelixPackageType.GOGOX_REQUEST_ECHO_TO_REMOTE;
-			Pack.RENRELIX(array, (ushort)num, token, renrelixPackageType, false, 0u);
-			Bytes.Write.U32(array, 32u, this.HeartbeatTimes, true);
-			Bytes.Write.U08(array, 36u, (byte)this.EchoType);
+			Pack.RENRELIX(buff, (ushort)length, token, renrelixPackageType, false, 0u);
+			Bytes.Write.U32(buff, CONSTANTS.HEADER_LENGTH.RENRELIX2, this.HeartbeatTimes, true);
+			Bytes.Write.U08(buff, 36u, (byte)this.EchoType);
 			this.HeartbeatData.Push(this.HeartbeatTimes);
 			this.HeartbeatTimes += 1u;
-			EncryptionAndDecryption.Encryption(array, 0u, (uint)num);
+			EncryptionAndDecryption.Encryption(buff, 0u, (uint)length);
 			EventLoopData eventLoopData = new EventLoopData((this.TunnelType == LineTunnelType.GAME) ? EventLoopType.ForwardEventLoopForGameLine : EventLoopType.ForwardEventLoopForMovieLine);
-			eventLoopData.Buff = array;
+			eventLoopData.Buff = buff;
 			eventLoopData.IPQuintet = new IPQuintetToken();
 			eventLoopData.TunnelType = this.TunnelType;
 			eventLoopData.PacketType = 1911u;
 			if (this.ProtocolType == ProtocolType.Udp)
 			{
-				eventLoopData.IPQuintet.Protocol = Convert.ToByte(1u);
+				eventLoopData.IPQuintet.Protocol = 1;
 			}
 			else
 			{
-				eventLoopData.IPQuintet.Protocol = Convert.ToByte(6u);
+				eventLoopData.IPQuintet.Protocol = (byte)ProtocolType.Tcp;
 			}
 			eventLoopData.Log.Add(string.Format("#类型:{0}   #类别:{1}   #协议:{2} 心跳数据包", this.TunnelType, this.EchoType, this.ProtocolType));
 			ForwardEventLoopManager.Instance.Push(eventLoopData);
@@ -167,14 +167,14 @@ namespace IPLib
 
 		public void Receive(EventLoopData e)
 		{
-			uint num = Bytes.Read.U32(e.Buff, 32u, true);
-			int num2 = this.HeartbeatData.Update(num);
+			uint number = Bytes.Read.U32(e.Buff, CONSTANTS.HEADER_LENGTH.RENRELIX2, true);
+			int delay = this.HeartbeatData.Update(number);
 			e.Log.Add(string.Format("#类型:{0}    #类别:{1}  #编号:{2}    #延迟:{3}ms   #协议:{4}", new object[]
 			{
 				this.TunnelType,
 				this.EchoType,
-				num,
-				num2,
+				number,
+				delay,
 				this.ProtocolType
 			}));
 		}

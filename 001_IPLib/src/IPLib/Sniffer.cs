@@ -295,16 +295,16 @@ namespace IPLib
             {
                 try
                 {
-                    List<Socket> L1 = new();
+                    List<Socket> readSockets = new();
                     foreach (var item in L)
                         if (item.IsConnected())
-                            L1.Add(item.Sockfd);
-                    if (L1.Count == 0)
+                            readSockets.Add(item.Sockfd);
+                    if (readSockets.Count == 0)
                     {
                         Thread.Sleep(1);
                         continue;
                     }
-                    Socket.Select(L1, null, null, 1000);
+                    Socket.Select(readSockets, null, null, 1000);
                     foreach (var item in L)
                     {
                         if (item.IsConnected() && item.Sockfd.Poll(0, SelectMode.SelectRead))

@@ -31,7 +31,7 @@ namespace IPLib
 
         public override bool DoWork(EventLoopData e)
         {
-            if (e.PacketType == 0x500)
+            if (e.PacketType == CONSTANTS.DRIVER.DATA_TYPE.SENDPACKET)
             {
                 IPv4.RAW_CHECK_SUM(ref e.Buff, (uint)e.Buff.Length, true, false);
             }

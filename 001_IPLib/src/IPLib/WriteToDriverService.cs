@@ -36,7 +36,7 @@ namespace IPLib
                 return false;
             }
             KLog.RawData(e.Buff);
-            if(!IPKernel.Handle.Send(0x170412, e.Buff, (uint)e.Buff.Length))
+            if(!IPKernel.Handle.Send(CONSTANTS.DRIVER.IOCTL_CODE.SET_PACKET, e.Buff, (uint)e.Buff.Length))
             {
                 e.Log.Add("写入驱动失败！");
             }

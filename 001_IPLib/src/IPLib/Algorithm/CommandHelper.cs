@@ -30,10 +30,10 @@ namespace IPLib
                 msg = msg.Trim('\r', '\n');
             }
 
-            var msg2 = error.Result;
-            if (!String.IsNullOrWhiteSpace(msg2))
+            var errorMsg = error.Result;
+            if (!String.IsNullOrWhiteSpace(errorMsg))
             {
-                msg2 = msg2.Trim('\r', '\n');
+                errorMsg = errorMsg.Trim('\r', '\n');
             }
 
             process.WaitForExit();

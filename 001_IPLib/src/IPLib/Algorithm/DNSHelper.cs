@@ -78,7 +78,7 @@ namespace IPLib
                 }
 
                 //读取下一个字节
-                var value2 = buff[dns];
+                var labelLength = buff[dns];
 
                 //标记 dns区DOMAIN的长度
                 dns++;
@@ -87,22 +87,22 @@ namespace IPLib
                 ++length;
 
                 //解析完成
-                if (value2 == 0)
+                if (labelLength == 0)
                 {
                     break;
                 }
 
                 //越界检查
-                if ((UInt64)dns + value2 > end)
+                if ((UInt64)dns + labelLength > end)
                 {
                     break;
                 }
 
                 //计算长度
-                length += value2;
+                length += labelLength;
 
                 //读取DNS Name
-                string s = System.Text.Encoding.ASCII.GetString(buff, (int)dns, value2);
+                string s = System.Text.Encoding.ASCII.GetString(buff, (int)dns, labelLength);
 
                 if (String.IsNullOrWhiteSpace(name.Name))
                 {
@@ -114,7 +114,7 @@ namespace IPLib
                 }
 
                 //标记
-                dns += value2;
+                dns += labelLength;
             }
 
             if (flags == 0)

@@ -190,7 +190,7 @@ namespace IPLib
         public void Start()
         {
             //启动驱动 
-            if (!Send(0x170404))
+            if (!Send(CONSTANTS.DRIVER.IOCTL_CODE.SET_START))
                 throw new KernelException($"启动加速失败，错误码 = {Marshal.GetLastWin32Error()}", KernelExceptionType.StartFail);
 
             IsEnable = true;
@@ -205,7 +205,7 @@ namespace IPLib
         { 
             if (IsEnable)
             {
-                Send(0x170408);
+                Send(CONSTANTS.DRIVER.IOCTL_CODE.SET_STOP);
                 Thread.Sleep(100);
                 IsEnable = false;
                 Thread.Sleep(300);
@@ -231,8 +231,8 @@ namespace IPLib
                     UInt32 nRet = 0;
 
                     //请求数据
-                    Boolean value_1 = Recv(0x17040E, ref buff, ref nRet);
-                    if (value_1 == false)
+                    Boolean received = Recv(CONSTANTS.DRIVER.IOCTL_CODE.GET_PACKET, ref buff, ref nRet);
+                    if (received == false)
                     {
                         Thread.Sleep(100);
                         continue;
@@ -249,7 +249,7 @@ namespace IPLib
                         {
                             no_data_count = 0;
                             ///重试启动
-                            Send(0x170404);
+                            Send(CONSTANTS.DRIVER.IOCTL_CODE.SET_START);
                         }
 
                         continue;

@@ -77,14 +77,14 @@ namespace IPLib
             Algorithm.Bytes.Write.U32(e.Buff, 52, intermediateIPEndPost.DstIP, true);
             Algorithm.Bytes.Write.U32(e.Buff, 56, intermediateIPEndPost.SrcIP, true);
             Algorithm.Bytes.Write.U16(e.Buff, 60, intermediateIPEndPost.DstPort);
-            Algorithm.Bytes.Write.U32(e.Buff, 4, 1024, false);
+            Algorithm.Bytes.Write.U32(e.Buff, 4, CONSTANTS.DRIVER.DATA_TYPE.RECVPACKET, false);
             e.IPQuintet = new IPQuintetToken(intermediateIPEndPost.DstIP, intermediateIPEndPost.DstPort, intermediateIPEndPost.SrcIP, intermediateIPEndPost.SrcPort, e.IPQuintet.Protocol);
             Algorithm.Bytes.Write.U32(e.Buff, 20, e.IPQuintet.SrcIP, true);
             Algorithm.Bytes.Write.U32(e.Buff, 26, e.IPQuintet.DstIP, true);
             Algorithm.Bytes.Write.U16(e.Buff, 24, GlobalParameters.ReceivePortProtocolToken.Port);
             Algorithm.Bytes.Write.U16(e.Buff, 30, e.IPQuintet.DstPort);
             Algorithm.Bytes.Write.U08(e.Buff, 32, GlobalParameters.ReceivePortProtocolToken.Protocol);
-            e.PacketType = 1024;
+            e.PacketType = CONSTANTS.DRIVER.DATA_TYPE.RECVPACKET;
             e.Log.Add($"连接重置为 [{e.IPQuintet}]");
             WriteToDriverEventLoopManager.Instance.Push(EventLoopType.WriteToDriver, e);
         }

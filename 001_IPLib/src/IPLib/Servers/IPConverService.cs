@@ -58,7 +58,7 @@ namespace IPLib
 
         private void UDPSubcontracting(EventLoopData e)
         {
-            if (e.IPPacketLength + RENRELIX_ADDITIONAL_HEADER_LENGTH <= 1480)
+            if (e.IPPacketLength + RENRELIX_ADDITIONAL_HEADER_LENGTH <= CONSTANTS.MTU)
             {
                 e.Log.Add($"UDP报文长度小于MTU");
                 ForwardEventLoopManager.Instance.Push(EventLoopType.ChannelAllocate, e);

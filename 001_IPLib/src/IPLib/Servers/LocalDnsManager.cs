@@ -256,32 +256,32 @@ namespace IPLib
                 uint offset = 0;
 
                 uint currentOffset = 12;
-                DNSName name3 = DNSHelper.ReadDNSName(data, size, currentOffset, offset);
-                currentOffset += name3.length + 4;
-                ushort questions = Algorithm.Bytes.Read.U16(data, 6, true);
+                DNSName queryName = DNSHelper.ReadDNSName(data, size, currentOffset, offset);
+                currentOffset += queryName.length + 4;
+                ushort answers = Algorithm.Bytes.Read.U16(data, 6, true);
 
-                for (int i = 0; i < questions; i++)
+                for (int i = 0; i < answers; i++)
                 {
-                    DNSName name2 = DNSHelper.ReadDNSName(data, size, currentOffset, offset);
-                    ushort recordType = Algorithm.Bytes.Read.U16(data, currentOffset + name2.length, true);
-                    ushort RDLENGTH = Algorithm.Bytes.Read.U16(data, currentOffset + name2.length + 8, true);
-                    uint currentOffsetEx = currentOffset + name2.length + 10;
-                    if (recordType == 1)
+                    DNSName answerName = DNSHelper.ReadDNSName(data, size, currentOffset, offset);
+                    ushort recordType = Algorithm.Bytes.Read.U16(data, currentOffset + answerName.length, true);
+                    ushort RDLENGTH = Algorithm.Bytes.Read.U16(data, currentOffset + answerName.length + 8, true);
+                    uint currentOffsetEx = currentOffset + answerName.length + 10;
+                    if (recordType == CONSTANTS.DNS.TYPE.A)
                     {
                         uint IP = Algorithm.Bytes.Read.U32(data, currentOffsetEx, true);
-                        if (DomainParseLocalIPDictionary.ContainsKey(name3.Name))
+                        if (DomainParseLocalIPDictionary.ContainsKey(queryName.Name))
                         {
-                            DomainParseLocalIPDictionary[name3.Name] = IP;
-                            KLog.XDNS(name3.Name + " 更新IP地址 " + Algorithm.IPAddress.ToDot(IP));
+                            DomainParseLocalIPDictionary[queryName.Name] = IP;
+                            KLog.XDNS(queryName.Name + " 更新IP地址 " + Algorithm.IPAddress.ToDot(IP));
                             break;
                         }
 
-                        DomainParseLocalIPDictionary.TryAdd(name3.Name, IP);
-                        KLog.XDNS(name3.Name + " 添加IP地址 " + Algorithm.IPAddress.ToDot(IP));
+                        DomainParseLocalIPDictionary.TryAdd(queryName.Name, IP);
+                        KLog.XDNS(queryName.Name + " 添加IP地址 " + Algorithm.IPAddress.ToDot(IP));
                         break;
                     }
 
-                    currentOffset += name2.length + 10 + RDLENGTH;
+                    currentOffset += answerName.length + 10 + RDLENGTH;
                 }
             }
             catch (Exception ex)

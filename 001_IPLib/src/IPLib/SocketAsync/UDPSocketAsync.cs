@@ -11,10 +11,10 @@ namespace IPLib
 
 		protected override void ProcessReceive(SocketAsyncEventArgs e)
 		{
-			byte[] array = new byte[e.BytesTransferred];
-			Array.Copy(e.Buffer, e.Offset, array, 0, e.BytesTransferred);
+			byte[] buffRecv = new byte[e.BytesTransferred];
+			Array.Copy(e.Buffer, e.Offset, buffRecv, 0, e.BytesTransferred);
 			EventLoopData eventLoopData = new EventLoopData(EventLoopType.ReceiveFromServer);
-			eventLoopData.Buff = array;
+			eventLoopData.Buff = buffRecv;
 			eventLoopData.ReceivePortProtocolToken = this.PortProtocolToken;
 			eventLoopData.TunnelType = this.TunnelType;
 			RemoteServerReceiveEventLoopManager.Instance.Push(eventLoopData);
