@@ -10,26 +10,26 @@ namespace DisableAndEnableIPv6
         /// <returns>成功禁用的网卡名称列表</returns>
         public static string[] Disable()
         {
-            var a = NetworkCardService.DisableIPv6();
-            var b = new string[a.Count];
-            for (int i = 0; i < a.Count; i++)
+            var disabledCards = NetworkCardService.DisableIPv6();
+            var result = new string[disabledCards.Count];
+            for (int i = 0; i < disabledCards.Count; i++)
             {
-                b[i] = a[i];
+                result[i] = disabledCards[i];
             }
-            return b;
+            return result;
         }
         /// <summary>
         /// 启用IPv6协议，网卡列表NetworkCards为禁用返回的网卡列表
         /// </summary>
         public static string[] Enable(string[] DisableNetworkCards)
         {
-            var a = NetworkCardService.EnableIPv6(DisableNetworkCards);
-            var b = new string[a.Count];
-            for (int i = 0; i < a.Count; i++)
+            var enabledCards = NetworkCardService.EnableIPv6(DisableNetworkCards);
+            var result = new string[enabledCards.Count];
+            for (int i = 0; i < enabledCards.Count; i++)
             {
-                b[i] = a[i];
+                result[i] = enabledCards[i];
             }
-            return b;
+            return result;
 
         }
         /// <summary>
@@ -38,13 +38,13 @@ namespace DisableAndEnableIPv6
         /// <returns>网卡名称列表</returns>
         public static string[] GetAllNetworkCards()
         {
-            var a = NetworkCardService.GetAllNetworkCardName();
-            var b = new string[a.Count];
-            for (int i = 0; i < a.Count; i++)
+            var cards = NetworkCardService.GetAllNetworkCardName();
+            var result = new string[cards.Count];
+            for (int i = 0; i < cards.Count; i++)
             {
-                b[i] = a[i];
+                result[i] = cards[i];
             }
-            return b;
+            return result;
         }
     }
 }

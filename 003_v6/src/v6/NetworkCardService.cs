@@ -69,10 +69,10 @@ namespace DisableAndEnableIPv6
                 // Get the values
                 if (rkLocalMachine != null)
                 {
-                    var names_ = rkLocalMachine.GetSubKeyNames();
-                    for (int i = 0; i < names_.Length; i++)
+                    var subKeyNames = rkLocalMachine.GetSubKeyNames();
+                    for (int i = 0; i < subKeyNames.Length; i++)
                     {
-                        var key = rkLocalMachine.OpenSubKey(names_[i]);
+                        var key = rkLocalMachine.OpenSubKey(subKeyNames[i]);
                         try
                         {
                             if (key != null)
