@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace bramerio
 {
@@ -11,7 +10,6 @@ namespace bramerio
         /// 这个只应该在客户端内部代码相关错误打印，并不会分享出来
         /// </summary>
         /// <param name="content">写的内容</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DEBUG(string content)
         {
             LocalLog.Instance.Push("[DEBUG] " + content);
@@ -21,7 +19,6 @@ namespace bramerio
         /// 这个是异常的时候打印输出，而且会方便客户做推送打印出来
         /// </summary>
         /// <param name="content">写的具体内容</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ERROR(string content)
         {
             LocalLog.Instance.Push("[ERROR] " + content);

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Collections.Concurrent;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace bramerio
@@ -27,7 +26,6 @@ namespace bramerio
         /// </summary>
         protected abstract void DoWork();
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public LogBase()
         {
             _LogQueue = new ConcurrentQueue<object>();
@@ -40,7 +38,6 @@ namespace bramerio
         /// 写入日志队列
         /// </summary>
         /// <param name="sText"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Push(object sText)
         {
             //如果当前的日志条数比最大缓存数还多,那就删除之后再添加
@@ -56,7 +53,6 @@ namespace bramerio
         /// 日志对列拉取数据
         /// </summary>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object Pop()
         {
             object sText = string.Empty;
@@ -71,7 +67,6 @@ namespace bramerio
         /// 日志队列是否为空
         /// </summary>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsEmpty()
         {
             return _LogQueue.IsEmpty;
@@ -81,7 +76,6 @@ namespace bramerio
         /// 线程处理队列数据
         /// </summary>
         /// <param name="value"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void MessageLoop(object value)
         {
             while (true)

@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace bramerio
 {
     /// <summary>
@@ -10,11 +8,11 @@ namespace bramerio
         /// <summary>
         /// 日志档名
         /// </summary>
-        public static string Filename { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; } = "log.txt";
+        public static string Filename { get; set; } = "log.txt";
 
         /// <summary>
         /// 最大缓存条数
         /// </summary>
-        public static int MaxCacheCount { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; } = 10000;
+        public static int MaxCacheCount { get; set; } = 10000;
     }
 }

@@ -7,7 +7,6 @@ using System.Web;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
 	/// <summary>
@@ -23,7 +22,6 @@ namespace bramerio {
 		/// <param name="url">地址</param>
 		/// <param name="postData">请求</param>
 		/// <returns>Http响应</returns>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Post<T>(string url, string postData) {
 			if (string.IsNullOrWhiteSpace(usedomain)) {
 				usedomain = ScreenDomain(15000);
@@ -42,7 +40,6 @@ namespace bramerio {
 
         }
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static T PostData<T>(string url, string postData) {
 			LOG.DEBUG("Post URL: " + url);
 			LOG.DEBUG("Post DATA: " + (postData == null ? 0 : postData.Length) + " chars");
@@ -73,7 +70,6 @@ namespace bramerio {
 		/// <param name="url"></param>
 		/// <param name="data"></param>
 		/// <returns></returns>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Post<T>(string url, byte[] data) {
 			HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(Default.Domain + url);
 			request.Method = "POST";
@@ -96,7 +92,6 @@ namespace bramerio {
 		/// <summary>
 		/// 解析服务器返回的Json对象
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T ParseWebReturnValue<T>(string value) {
 			if (string.IsNullOrWhiteSpace(value)) {
 				throw new Exception("服务器返回无效的值");
@@ -126,7 +121,6 @@ namespace bramerio {
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string ScreenDomain(int timeoutMillisecond) {
 			//筛选前清空
 			var domain = string.Empty;
@@ -175,7 +169,6 @@ namespace bramerio {
 		/// </summary>
 		/// <param name="Url">URL.</param>
 		/// <returns></returns>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string HttpGet(string Url, int timeout) {
 			try {
 				string str = string.Empty;

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using System.Runtime.CompilerServices;
 
 namespace bramerio
 {
@@ -13,25 +12,19 @@ namespace bramerio
         [DataMember(Name = "code")]
         public int Code 
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _code; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _code = value; }
         }
         [DataMember(Name = "msg")]
         public string Msg 
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _message; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _message = value; }
         }
         [DataMember(Name = "data")]
         public Property Data 
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _data; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _data = value; }
         }
     }

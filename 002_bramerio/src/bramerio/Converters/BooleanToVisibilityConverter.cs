@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class BooleanToVisibilityConverter : BaseValueConverter<BooleanToVisibilityConverter> {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             if (parameter == null) {
                 return (bool)value ? Visibility.Hidden : Visibility.Visible;
@@ -18,7 +16,6 @@ namespace bramerio {
             return (bool)value ? Visibility.Visible : parameter.ToString().ToLower() == "hidden" ? Visibility.Hidden : Visibility.Collapsed;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             throw new NotImplementedException();
         }

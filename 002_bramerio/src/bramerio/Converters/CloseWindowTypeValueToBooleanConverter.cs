@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class CloseWindowTypeValueToBooleanConverter : BaseValueConverter<CloseWindowTypeValueToBooleanConverter> {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             if (!(value is CloseWindowType)
                 || !(parameter is CloseWindowType)) {
@@ -18,7 +16,6 @@ namespace bramerio {
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             // 取消选中的选项不改写所选的值
             if (value is bool isChecked && !isChecked) {

@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class ElementSizeToPercentageValueConverter : BaseValueConverter<ElementSizeToPercentageValueConverter> {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             double xValue = 0;
             if (!(value is double)) {
@@ -24,7 +22,6 @@ namespace bramerio {
             return xValue * xResult;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             throw new NotImplementedException();
         }

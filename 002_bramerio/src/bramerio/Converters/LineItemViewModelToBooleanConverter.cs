@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class LineItemViewModelToBooleanConverter : BaseMultiValueConverter<LineItemViewModelToBooleanConverter> {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
 
             if (values == null || values.Length != 2) {
@@ -26,7 +24,6 @@ namespace bramerio {
             return left.Key == right.Key;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) {
             return null;
         }

@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class LineTypeValueToVisibilityConverter : BaseValueConverter<LineTypeValueToVisibilityConverter> {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
 
             if (!(value is LineType)
@@ -21,7 +19,6 @@ namespace bramerio {
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             throw new NotImplementedException();
         }

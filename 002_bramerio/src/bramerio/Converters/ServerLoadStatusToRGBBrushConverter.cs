@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class ServerLoadStatusToRGBBrushConverter : BaseValueConverter<ServerLoadStatusToRGBBrushConverter> {
@@ -11,7 +10,6 @@ namespace bramerio {
         private static readonly Brush RedBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF0404"));
         private static readonly Brush YellowBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFA804"));
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             if (!(value is ServerLoadStatus)) {
                 return GreenBrush;
@@ -30,7 +28,6 @@ namespace bramerio {
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             throw new NotImplementedException();
         }

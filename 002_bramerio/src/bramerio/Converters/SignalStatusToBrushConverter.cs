@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
-using System.Runtime.CompilerServices;
 
 namespace bramerio {
     public class SignalStatusToBrushConverter : BaseValueConverter<SignalStatusToBrushConverter> {
@@ -16,7 +15,6 @@ namespace bramerio {
         // yellow
         private static readonly Brush YellowBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFA804"));
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
 
             if (!(value is SignalStatus)
@@ -67,7 +65,6 @@ namespace bramerio {
             return LightGrayBrush;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             throw new NotImplementedException();
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Concurrent;
-using System.Runtime.CompilerServices;
 using System.Windows.Automation;
 using IPLib;
 
@@ -18,7 +17,6 @@ namespace bramerio
         private static LocalLog _instance;
         private static readonly object _lockHelper = new object();
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void DoWork()
         {
             string sLog = Pop().ToString();
@@ -39,14 +37,12 @@ namespace bramerio
             logBuilder.Clear();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void Init()
         {
             FileStream fileStream = new FileStream(Environment.CurrentDirectory + @"\" + LogSetting.Filename, FileMode.Create, FileAccess.Write);
             _StreamWriter = new StreamWriter(fileStream, Encoding.Default);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private LocalLog()
         {
 
@@ -57,7 +53,6 @@ namespace bramerio
         /// </summary>
         public static LocalLog Instance
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (_instance == null)

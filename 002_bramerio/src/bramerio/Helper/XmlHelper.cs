@@ -1,5 +1,4 @@
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -13,7 +12,6 @@ namespace bramerio
         /// <typeparam name="T">反序列化对象类型</typeparam>
         /// <param name="data">要反序列化的字符串</param>
         /// <returns>反序列化对象</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static T Read<T>(string data)
         {
             T result = default(T);

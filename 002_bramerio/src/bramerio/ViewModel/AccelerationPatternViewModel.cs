@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -26,12 +25,10 @@ namespace bramerio
 		/// </summary>
 		public AccelerationPatternType Type
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return _Type;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				Set("Type", ref _Type, value);
@@ -40,13 +37,10 @@ namespace bramerio
 
 		public ICommand LoadedCommnad
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				ICommand command = _LoadedCommnad;
-				return command;
+				return _LoadedCommnad;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				_LoadedCommnad = value;
@@ -58,20 +52,16 @@ namespace bramerio
 		/// </summary>
 		public ICommand ConfirmCommand
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				ICommand command = _ConfirmCommand;
-				return command;
+				return _ConfirmCommand;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				_ConfirmCommand = value;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AccelerationPatternViewModel()
 		{
 			ProtectionRuntime.RuntimeStub.Initialize();
@@ -79,7 +69,6 @@ namespace bramerio
 			ConfirmCommand = new RelayCommand(ConfirmCommandExcute);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void LoadedCommnadExcute(object value)
 		{
 			AccelerationPatternType type;
@@ -97,7 +86,6 @@ namespace bramerio
 		/// <summary>
 		///     确认命令的处理方法
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ConfirmCommandExcute()
 		{
 			DDIC.Write(EKey.CurrentAccelerationPattern, Type);
