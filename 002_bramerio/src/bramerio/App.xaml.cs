@@ -44,14 +44,13 @@ namespace bramerio
         return;
       }
       DDIC.LoadFromLocal(EKey.NeedSaveLocalKeys);
-      string[] array = DDIC.Read<string[]>(EKey.Domains);
-      if (array != null && array.Length > 0)
+      string[] savedDomains = DDIC.Read<string[]>(EKey.Domains);
+      if (savedDomains != null && savedDomains.Length > 0)
       {
         HashSet<string> hashSet = new HashSet<string>(Default.Domains);
-        string[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < savedDomains.Length; i++)
         {
-          string item = array2[i];
+          string item = savedDomains[i];
           hashSet.Add(item);
         }
         Default.Domains = hashSet.ToArray<string>();
@@ -90,9 +89,9 @@ namespace bramerio
             string text = Clipboard.GetText(TextDataFormat.Text);
             if (text != null && text.Length == 11 && text.StartsWith("888"))
             {
-              string text2 = text.Substring(3);
-              LOG.DEBUG("用户代码: " + text2);
-              DDIC.Write(EKey.InvitationCode, text2);
+              string invitationCode = text.Substring(3);
+              LOG.DEBUG("用户代码: " + invitationCode);
+              DDIC.Write(EKey.InvitationCode, invitationCode);
             }
           }
         }

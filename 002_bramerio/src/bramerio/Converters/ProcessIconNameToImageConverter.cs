@@ -13,13 +13,13 @@ namespace bramerio
             try
             {
                 if (value == null) return null;
-                var xx = $@"{Environment.CurrentDirectory}\libs\dropDir\{value}";
-                if (!File.Exists(xx))
+                var iconPath = $@"{Environment.CurrentDirectory}\libs\dropDir\{value}";
+                if (!File.Exists(iconPath))
                 {
-                    xx = @"Img\跟随插件-隐藏v1 -6.png";
+                    iconPath = @"Img\跟随插件-隐藏v1 -6.png";
                 }
 
-                return new BitmapImage(new Uri(xx, UriKind.RelativeOrAbsolute));
+                return new BitmapImage(new Uri(iconPath, UriKind.RelativeOrAbsolute));
             }
             catch (Exception)
             {

@@ -403,10 +403,10 @@ namespace bramerio
             }
             this.IsAgreeAgreement = false;
 
-            var aw = new AgreementWindow();
-            aw.Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(x => x.GetType().Equals(typeof(MainWindow)));
-            aw.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            aw.ShowDialog();
+            var agreementWindow = new AgreementWindow();
+            agreementWindow.Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(x => x.GetType().Equals(typeof(MainWindow)));
+            agreementWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            agreementWindow.ShowDialog();
 
             if (this.IsAgreeAgreement == true)
             {

@@ -188,8 +188,8 @@ namespace bramerio {
             string[] paths = Directory.GetFiles(dir);
             foreach (var path in paths) {
                 try {
-                    FileInfo info1 = new FileInfo(path);
-                    if (info1.Extension != ".lnk") {
+                    FileInfo linkInfo = new FileInfo(path);
+                    if (linkInfo.Extension != ".lnk") {
                         continue;
                     }
                     string nPath = FileHelper.GetLinkFileRealPath(path);
@@ -201,7 +201,7 @@ namespace bramerio {
                         continue;
                     }
                     AppItemModel model = APPsItemModelHelper.GetAPPsItemModel(nPath);
-                    model.NickName = info1.Name.Replace(info1.Extension, "").Replace(info.Extension, "");
+                    model.NickName = linkInfo.Name.Replace(linkInfo.Extension, "").Replace(info.Extension, "");
                     if (!IsLoaded) {
                         break;
                     }
