@@ -11,7 +11,7 @@ namespace bramerio
       this.InitializeComponent();
       string str = "https://chat147503.chatlink35.com/wechat.php?SERVERTAG=v5230v";
       str += "dWlkPTEwMDQ1MTM5Jn给g==v5230v";
-      str += string.Format("VVJMPS9ocnEvd2VjaGF0L3Vva.Id.php?v={0}", (object) DDIC.Read<UserInfoModel>(EKey.Userinfo).Uid);
+      str += string.Format("VVJMPS9ocnEvd2VjaGF0L3Vva.Id.php?v={0}", DDIC.Read<UserInfoModel>(EKey.Userinfo).Uid);
       str += "dC5waHBiErmanK.Cm1IEI.KGhvcml6b250YWxPZmZzZXQuXFx2ZXJ0aWNhbE9mZnNldC7obvljdGVEZXNjcmlwdGlvbu.KbIsIgFDK";
       this.webView.Url = str;
     }

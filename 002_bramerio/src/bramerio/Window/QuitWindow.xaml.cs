@@ -15,7 +15,7 @@ namespace bramerio
       this.Close();
       if (DDIC.Read<CloseWindowType>(EKey.CloseWindowOperation) == CloseWindowType.ExitAPP)
       {
-        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>((object) null, MessengerToken.ExitApp);
+        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(null, MessengerToken.ExitApp);
       }
       else
         WindowUtil.Hide(Default.Title);

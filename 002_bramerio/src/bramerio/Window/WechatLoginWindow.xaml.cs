@@ -11,7 +11,7 @@ namespace bramerio
     public WechatLoginWindow()
     {
       this.InitializeComponent();
-      this.webView.Url = Default.Domain + "v5230v" + HttpUtility.UrlEncode(RSAService.RSAEncrypt(Newtonsoft.Json.JsonConvert.SerializeObject((object) new
+      this.webView.Url = Default.Domain + "v5230v" + HttpUtility.UrlEncode(RSAService.RSAEncrypt(Newtonsoft.Json.JsonConvert.SerializeObject(new
       {
         Mac = SystemParamHelper.Mac,
         Version = SystemParamHelper.ClientVersion,
@@ -30,12 +30,12 @@ namespace bramerio
         if (response.Code == 3281)
         {
           JObject jObject = JObject.Parse(RSAService.RSADecrypt(value));
-          DDIC.Write(EKey.WechatId, (object) jObject["data"].Value<int>((object) "id"));
-          GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>((object) ApplicationPageType.BindingPhone, MessengerToken.ChangeToOtherWindowPageCommand);
+          DDIC.Write(EKey.WechatId, jObject["data"].Value<int>("id"));
+          GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(ApplicationPageType.BindingPhone, MessengerToken.ChangeToOtherWindowPageCommand);
         }
         else
         {
-          GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>((object) response.Data, MessengerToken.LoginSuccessfully);
+          GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(response.Data, MessengerToken.LoginSuccessfully);
         }
       }
       catch
