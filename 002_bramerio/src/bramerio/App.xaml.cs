@@ -108,10 +108,10 @@ namespace bramerio
         }
       }
       this.mTaskbar = (TaskbarIcon)this.FindResource("NotifyIcon");
-      Messenger.Default.Register<object>(this, MessengerToken.EnvironmentExit, new System.Action<object>(this.OnEnvironmentSwitched));
+      Messenger.Default.Register<object>(this, MessengerToken.EnvironmentExit, this.OnEnvironmentSwitched);
       base.OnStartup(e);
-      AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(this.CurrentDomain_UnhandledException);
-      base.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(this.App_DispatcherUnhandledException);
+      AppDomain.CurrentDomain.UnhandledException += this.CurrentDomain_UnhandledException;
+      base.DispatcherUnhandledException += this.App_DispatcherUnhandledException;
     }
 
     private void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)

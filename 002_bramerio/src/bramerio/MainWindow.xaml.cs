@@ -16,8 +16,8 @@ namespace bramerio
     public MainWindow()
     {
       this.InitializeComponent();
-      GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<object>(this, MessengerToken.WebMessageBox, new System.Action<object>(this.ShowWebMessageBox));
-      GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<object>(this, MessengerToken.CloseWindowMenu, new System.Action<object>(this.OpenWindowMenu));
+      GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<object>(this, MessengerToken.WebMessageBox, this.ShowWebMessageBox);
+      GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<object>(this, MessengerToken.CloseWindowMenu, this.OpenWindowMenu);
     }
 
     private void ShowWebMessageBox(object obj)
