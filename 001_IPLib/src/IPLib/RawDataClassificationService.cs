@@ -73,14 +73,14 @@ namespace IPLib
 
         public bool LegalVerification(EventLoopData e)
         {
-            if (e.Buff.Length < 40)
+            if (e.Buff.Length < CONSTANTS.HEADER_LENGTH.USER_PACKET)
             {
                 e.Log.Add("源数据长度小于自定义包头长度");
                 return false;
             }
 
             uint headerLength = Algorithm.Bytes.Read.U32(e.Buff, 0, false);
-            if (headerLength + 40u != e.Buff.LongLength)
+            if (headerLength + CONSTANTS.HEADER_LENGTH.USER_PACKET != e.Buff.LongLength)
             {
                 e.Log.Add("源数据长度不等于获取到的数据长度");
                 return false;

@@ -129,10 +129,10 @@ namespace IPLib
         }
         private void Parse(EventLoopData e)
         {
-            e.IPPacketLength = (uint)(e.Buff.Length - 32);
-            e.IPStartingOffset = 40;
-            byte[] buf = new byte[e.IPPacketLength + 40];
-            Array.Copy(e.Buff, 32L, buf, (long)e.IPStartingOffset, (long)e.IPPacketLength);
+            e.IPPacketLength = (uint)(e.Buff.Length - CONSTANTS.HEADER_LENGTH.RENRELIX2);
+            e.IPStartingOffset = CONSTANTS.HEADER_LENGTH.USER_PACKET;
+            byte[] buf = new byte[e.IPPacketLength + CONSTANTS.HEADER_LENGTH.USER_PACKET];
+            Array.Copy(e.Buff, CONSTANTS.HEADER_LENGTH.RENRELIX2, buf, (long)e.IPStartingOffset, (long)e.IPPacketLength);
             e.Buff = buf;
             ushort frag = Bytes.Read.U16(buf, 46, true);
             if ((frag & 0x1fff) != 0)

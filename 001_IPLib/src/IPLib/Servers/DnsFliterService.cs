@@ -89,7 +89,7 @@ namespace IPLib
 
         private bool Parse(EventLoopData e)
         {
-            DNSName name = DNSHelper.ReadDNSName(e.Buff, 40 + e.IPPacketLength, 80, 68);
+            DNSName name = DNSHelper.ReadDNSName(e.Buff, CONSTANTS.HEADER_LENGTH.USER_PACKET + e.IPPacketLength, 80, 68);
 
             string groupName = "";
             RulesGroupType proxyType = GlobalParameters.Rules.QueryDomain(name.Name, ref groupName);

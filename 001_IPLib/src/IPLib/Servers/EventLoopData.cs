@@ -22,8 +22,8 @@ namespace IPLib
             IPQuintet = ParseIPQuintetTokenWithRawData(Buff);
             Log = new EventLoopDataLog($"{IPQuintet}");
 
-            IPPacketLength = (uint)(Buff.Length - 40);
-            IPStartingOffset = 40;
+            IPPacketLength = (uint)(Buff.Length - CONSTANTS.HEADER_LENGTH.USER_PACKET);
+            IPStartingOffset = CONSTANTS.HEADER_LENGTH.USER_PACKET;
             PacketType = Algorithm.Bytes.Read.U32(Buff, 4, false);
             TunnelType = LineTunnelType.MOVIE;
         }
